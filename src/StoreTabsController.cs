@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class StoreTabsController : MonoBehaviour {
+
+    public GameObject StoreTab;
+    public GameObject BoostsTab;
+
+    public BoostsController bc;
+
+    public void ShowStoreTab() {
+        BoostsTab.SetActive(false);
+        StoreTab.SetActive(true);
+    }
+
+    public void ShowBoostsTab() {
+        BoostsTab.SetActive(true);
+        StoreTab.SetActive(false);
+        bc.UpdateBoostsPanel();
+    }
+}
