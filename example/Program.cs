@@ -132,6 +132,13 @@ public static class Program
         return s;
     }
 
+    static string ColorName(Color c)
+    {
+        foreach (var (n, k) in new[] { ("gray", Color.gray), ("green", Color.green), ("yellow", Color.yellow), ("red", Color.red), ("black", Color.black) })
+            if (Mathf.Abs(c.r - k.r) + Mathf.Abs(c.g - k.g) + Mathf.Abs(c.b - k.b) < 0.02f) return n;
+        return "#" + ((int)(c.r * 255)).ToString("X2") + ((int)(c.g * 255)).ToString("X2") + ((int)(c.b * 255)).ToString("X2");
+    }
+
     static string V(Vector3 v) { return string.Format(Inv, "({0:0.##}, {1:0.##}, {2:0.##})", v.x, v.y, v.z); }
 
     static void Dump()
@@ -148,6 +155,7 @@ public static class Program
             if (n != null && n.activeInHierarchy) open.Add(n.name);
         sb.Append("dialogs: ").Append(open.Count == 0 ? "-" : string.Join(", ", open)).Append('\n');
 
+        var colors = new List<(GameObject, Color)>();
         foreach (var go in active)
         {
             var text = go.GetComponent<Text>();
@@ -157,8 +165,12 @@ public static class Program
             if (input != null) sb.Append("input ").Append(ObjPath(go.transform)).Append(": ").Append(input.text).Append('\n');
             var img = go.GetComponent<Image>();
             if (img != null && (img.fillAmount != 1f || Scene.Bars.Contains(img)))
-                sb.Append("fill ").Append(ObjPath(go.transform)).Append(": ").Append(img.fillAmount.ToString("0.##", Inv)).Append('\n');
+                sb.Append("fill ").Append(ObjPath(go.transform)).Append(": ").Append((img.fillAmount == 0f ? 0f : img.fillAmount).ToString("0.##", Inv)).Append('\n');
+            if (img != null && !img.color.Equals(Color.white)) colors.Add((go, img.color));
         }
+        // coloured images (state lamps, level lights), one line per parent
+        foreach (var g in colors.GroupBy(x => x.Item1.transform.parent))
+            sb.Append("colors ").Append(g.Key == null ? "-" : ObjPath(g.Key)).Append(": ").Append(string.Join(" ", g.Select(x => ColorName(x.Item2)))).Append('\n');
 
         if (ScoreView.sv != null && ScoreView.sv.gameObject.activeInHierarchy)
             sb.AppendFormat("hud: gems {0} | coins {1} | score {2} | time {3}\n", ScoreView.sv.gemsItemPane.NewText,

@@ -95,7 +95,7 @@ public static class Scene
         mm.countDown = countDown;
         mm.gameFinishedDialogController = finished;
 
-        var tutorial = Add<Tutorial>("Tutorial");
+        var tutorial = tutorialGo.GetComponent<Tutorial>();
         Set(tutorial, "finishDialog", finished);
         Set(tutorial, "initialClues", clues);
         Set(tutorial, "movingObstaclesClues", obstaclesClue);
@@ -146,6 +146,7 @@ public static class Scene
     static RunFinishedDialogController finished;
     static CountDown countDown;
     static InitialClues clues;
+    static GameObject tutorialGo;
     static MovingObstaclesClue obstaclesClue;
     static GameObject storeTab;
     static BoostsController boosts;
@@ -154,6 +155,9 @@ public static class Scene
     static void BuildUi(MultiplayerManager mm, DravodexAnalytics analytics)
     {
         ui = Make("UI");
+        // The tutorial's clues are its children: they hide with it when the tutorial ends.
+        tutorialGo = Make("Tutorial");
+        Add<Tutorial>(tutorialGo);
         var uic = Add<UIController>(ui);
 
         loading = Dialog<LoadingDialogController>(uic, "loadingScreen");
@@ -259,7 +263,7 @@ public static class Scene
         FillIn(sts, panel);
         boosts = Add<BoostsController>(boostsTab);
         boosts.stc = tabs;
-        boosts.onColor = new Color(1f, 0.8f, 0f);
+        boosts.onColor = Color.green;
         boosts.offColor = Color.gray;
         boosts.shieldController = Boost(boostsTab, "Shield");
         boosts.wingsController = Boost(boostsTab, "Wings");
@@ -276,10 +280,10 @@ public static class Scene
         countDown = Add<CountDown>("countDown", ui);
         FillUi(countDown);
         countDown.gameObject.SetActive(false);
-        clues = Add<InitialClues>("initialClues", ui);
+        clues = Add<InitialClues>("initialClues", tutorialGo);
         FillUi(clues);
         clues.gameObject.SetActive(false);
-        obstaclesClue = Add<MovingObstaclesClue>("movingObstaclesClue", ui);
+        obstaclesClue = Add<MovingObstaclesClue>("movingObstaclesClue", tutorialGo);
         FillUi(obstaclesClue);
         obstaclesClue.gameObject.SetActive(false);
         var rd = Make("ratingDialog", ui, null, false);

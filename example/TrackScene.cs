@@ -22,9 +22,9 @@ using static SceneUtil;
 
 public static class TrackScene
 {
-    public const float PPU = 100f, TileW = 5.76f, TileH = 5.12f, CamSize = 5.12f, Band = 0.64f;
+    public const float PPU = 100f, TileH = 5.12f, CamSize = 5.12f, Band = 0.64f;
 
-    public static GameObject MainCamera, PlayView, ToBeCached, Tiles, Originals, Runner, DummyPlayersObject;
+    public static GameObject MainCamera, PlayView, ToBeCached, Tiles, Originals, Runner;
     public static GamesBGElements MenuBackground;
 
     static Sprite line, startLine, block, dot;
@@ -62,8 +62,7 @@ public static class TrackScene
         for (int i = 1; i <= 26; i++) Tile("MTILE_" + i, i % 5);
         Add<RelayPoint>("RelayPoint", null, "RELAY_POINT");
 
-        DummyPlayersObject = Make("DummyPlayers");
-        Add<DummyPlayers>(DummyPlayersObject);
+        Add<DummyPlayers>("DummyPlayers");
 
         // Main menu's moving background: three columns of shrunken random tracks.
         MenuBackground = Add<GamesBGElements>("GamesBGElements");
@@ -74,9 +73,10 @@ public static class TrackScene
         MenuBackground.gameObject.SetActive(false);
 
         BuildRunner();
+        PlayView.SetActive(false); // as after a race: the main menu comes first
     }
 
-    // kind: -1 start/finish (no slots), 0 plain, 1..4 and 0 (MTILE) an obstacle kind.
+    // kind: -1 for the start and the finish (no collectible slots); on an MTILE, its obstacle (0..4).
     static void Tile(string tag, int kind)
     {
         var tile = Make(tag, Originals, tag);
@@ -109,17 +109,17 @@ public static class TrackScene
         {
             case 1: // slides across the line, -1.4 .. 1.4
                 Add<LeftRightSlider>(o);
-                Block(o, "Block", 0f, 0f, 1f, 1f);
+                Block(o, "Block", 0f, 0f, 0.6f, 0.6f);
                 break;
             case 2: // a bob swinging from a pivot near the top
                 o.transform.localPosition = new Vector3(0f, 4.6f, -0.2f);
                 Add<Pendulum>(o);
-                Block(o, "Bob", 0f, -2.2f, 1f, 1f);
+                Block(o, "Bob", 0f, -2.2f, 0.6f, 0.6f);
                 break;
             case 3: // two blocks turning about the line's centre
                 Add<Rotator>(o).extraFactor = 2f;
-                Block(o, "Arm1", 1.2f, 0f, 1f, 1f);
-                Block(o, "Arm2", -1.2f, 0f, 1f, 1f);
+                Block(o, "Arm1", 1.2f, 0f, 0.6f, 0.6f);
+                Block(o, "Arm2", -1.2f, 0f, 0.6f, 0.6f);
                 break;
             case 4: // five pairs of hammers, one after the other
                 var hz = Add<HammerzControl>(o);

@@ -253,7 +253,7 @@ namespace Facebook.Unity
                 raw.Add("id", user["id"].Value + "_" + (++sent));
                 r = Result.Ok(raw);
             }
-            Debug.Log("FB: feed share \"" + linkName + "\" | \"" + linkCaption + "\" | \"" + linkDescription + "\" | " + link + " -> " + r);
+            Debug.Log("FB: feed share \"" + linkName + "\" | \"" + linkCaption + "\" | \"" + linkDescription + "\" | " + (link == null ? "" : link.OriginalString) + " -> " + r);
             if (callback != null) callback(r);
         }
     }

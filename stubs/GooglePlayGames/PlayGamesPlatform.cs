@@ -71,7 +71,7 @@ namespace GooglePlayGames
         public void ShowLeaderboardUI(string leaderboardId)
         {
             JSONObject entries = Load()[leaderboardId].AsObject;
-            Debug.Log("GooglePlayGames: leaderboard " + leaderboardId + " (" + entries.Count + " players)");
+            Debug.Log("GooglePlayGames: leaderboard " + leaderboardId + ", players: " + entries.Count);
             int rank = 0;
             foreach (string name in entries.Keys.OrderByDescending(k => entries[k].AsDouble))
                 Debug.Log("  " + ++rank + ". " + name + " " + entries[name].Value);

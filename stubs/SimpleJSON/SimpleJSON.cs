@@ -173,6 +173,12 @@ namespace SimpleJSON
         public JSONString(string value) { this.value = value; }
         public override string Value { get { return value; } set { this.value = value; } }
         public override void WriteTo(StringBuilder sb) { Quote(sb, value); }
+        /// <summary>Equal to a string or string node with the same text, so node == "text" works.</summary>
+        public override bool Equals(object obj)
+        {
+            return ReferenceEquals(this, obj) || (obj is string && (string)obj == value) || (obj is JSONString && ((JSONString)obj).value == value);
+        }
+        public override int GetHashCode() { return value == null ? 0 : value.GetHashCode(); }
     }
 
     public class JSONNumber : JSONNode
