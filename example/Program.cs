@@ -83,6 +83,7 @@ public static class Program
             case "focus": EngineHost.Broadcast("OnApplicationFocus", bool.Parse(rest)); break;
             case "pause": EngineHost.Broadcast("OnApplicationPause", bool.Parse(rest)); break;
             case "press": Press(p); break;
+            case "type": TypeText(rest.Trim('"')); break;
             case "screen": Dump(); return true;
             case "quit": return false;
             default: Console.WriteLine("error: unknown command " + cmd); return true;
@@ -92,8 +93,8 @@ public static class Program
     }
 
     // What a button's On Click does: "press Type.Method [args]", or "Type[i].Method" for the i-th
-    // active one. A button may target a component on an inactive object (e.g. the connection
-    // manager after it connected), so an inactive one is taken when no active one exists.
+    // active one. A button may target a manager on an inactive object (e.g. the connection manager
+    // after it connected), so such a one is taken when no active one exists (never hidden UI).
     static void Press(string[] p)
     {
         int dot = p[0].LastIndexOf('.');
@@ -104,8 +105,8 @@ public static class Program
         if (t == null) { Console.WriteLine("error: no type " + tn); return; }
         var all = UnityEngine.Object.FindObjectsOfType(t).Cast<Component>().ToList();
         if (all.Count == 0)
-            all = EngineHost.AllObjects.Where(o => !Scene.IsTemplate(o)).SelectMany(o => o.GetComponents<Component>()).Where(c => t.IsInstanceOfType(c)).ToList();
-        if (all.Count <= index) { Console.WriteLine("error: no " + (all.Count == 0 ? "" : "such ") + "component " + tn + " in the scene"); return; }
+            all = EngineHost.AllObjects.Where(Scene.Pressable).SelectMany(o => o.GetComponents<Component>()).Where(c => t.IsInstanceOfType(c)).ToList();
+        if (all.Count <= index) { Console.WriteLine("error: no " + (all.Count == 0 ? "active " : "such ") + tn); return; }
         Component target = all[index];
         string[] args = p.Skip(1).ToArray();
         MethodInfo m = t.GetMethods(BindingFlags.Public | BindingFlags.Instance)
@@ -116,6 +117,14 @@ public static class Program
         for (int i = 0; i < ps.Length; i++)
             values[i] = i < args.Length ? Arg(args[i], ps[i].ParameterType) : ps[i].DefaultValue;
         m.Invoke(target, values);
+    }
+
+    // Typing on the keyboard: the text goes into the shown input field.
+    static void TypeText(string text)
+    {
+        var f = (InputField)UnityEngine.Object.FindObjectOfType(typeof(InputField));
+        if (f == null) Console.WriteLine("error: no input field shown");
+        else f.text = text;
     }
 
     static object Arg(string s, Type t)
@@ -155,6 +164,8 @@ public static class Program
             if (n != null && n.activeInHierarchy) open.Add(n.name);
         sb.Append("dialogs: ").Append(open.Count == 0 ? "-" : string.Join(", ", open)).Append('\n');
 
+        var buttons = active.Select(o => o.GetComponent<Button>()).Where(b => b != null).Select(b => b.name + (b.interactable ? "" : " (disabled)")).ToList();
+        if (buttons.Count > 0) sb.Append("buttons: ").Append(string.Join(", ", buttons)).Append('\n');
         var colors = new List<(GameObject, Color)>();
         foreach (var go in active)
         {
@@ -194,8 +205,9 @@ public static class Program
                 var cam = Camera.main;
                 sb.Append(pc.photonView.isMine ? "runner: " : "other: ").Append(pc.playerData != null ? pc.playerData.nickname : "?")
                   .Append(" | world ").Append(V(pos));
-                if (cam != null) sb.Append(" | screen ").Append(V(cam.WorldToScreenPoint(pos)));
-                sb.Append(pc.IsGameOver() ? " | dead" : "").Append(pc.isMoving ? " | moving" : "").Append(pc.autopilot.isOn ? " | autopilot" : "").Append('\n');
+                if (cam != null) sb.Append(" | screen ").Append(V(cam.WorldToScreenPoint(pos))).Append(" | camera ").Append(V(cam.transform.position));
+                sb.Append(" | marker ").Append(pc.GetProgress().ToString("0.##", Inv));
+                sb.Append(pc.IsGameOver() ? " | dead" : "").Append(pc.deadImage.activeSelf ? " | death mark" : "").Append(pc.isMoving ? " | moving" : "").Append(pc.autopilot.isOn ? " | autopilot" : "").Append('\n');
             }
         }
 

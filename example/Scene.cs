@@ -17,11 +17,13 @@ public static class Scene
     static readonly List<GameObject> templates = new List<GameObject>();
     static GameObject ui;
 
-    public static bool IsTemplate(GameObject go)
+    // A button may call a manager on an inactive object (as the connection-lost dialog's Reconnect
+    // calls the connection manager): anything but templates and the UI's own hidden parts.
+    public static bool Pressable(GameObject go)
     {
         for (var t = go.transform; t != null; t = t.parent)
-            if (templates.Contains(t.gameObject)) return true;
-        return false;
+            if (templates.Contains(t.gameObject) || t.gameObject == ui) return false;
+        return true;
     }
 
     public static void Build(bool bot, bool fbExamples)
@@ -198,6 +200,8 @@ public static class Scene
         FillUi(row);
         foreach (var f in new[] { "onlineIcon", "offlineIcon", "invitedIcon", "joinedIcon", "divider" })
             Add<Image>((GameObject)Get(row, f));
+        foreach (var f in new[] { "online", "offline", "invited", "joined" })
+            Tx("Label", (GameObject)Get(row, f + "Icon"), f);
         Tx("Label", (GameObject)Get(row, "inviteButton"), "Invite");
         Set(flm, "friendPrefab", row.gameObject);
         FillUi(Add<FriendsLobbyTextSetter>(friendsLobby.gameObject));
@@ -236,7 +240,15 @@ public static class Scene
         FillUi(finished);
 
         FillUi(Add<InfoDialogTextSetter>(Dialog<DialogController>(uic, "infoDialog").gameObject));
-        FillUi(Add<SettingsDialogTextSetter>(Dialog<SettingsDialogController>(uic, "settingsDialog").gameObject));
+        var settings = Dialog<SettingsDialogController>(uic, "settingsDialog", false);
+        foreach (var f in new[] { "music", "sound" })
+        {
+            Set(settings, f + "IconOn", Tx("Label", Add<Image>(f + "IconOn", settings.gameObject).gameObject, f + " on").transform.parent.gameObject);
+            Set(settings, f + "IconOff", Tx("Label", Add<Image>(f + "IconOff", settings.gameObject).gameObject, f + " off").transform.parent.gameObject);
+            Set(settings, f + "ButtonOn", Btn(f + "ButtonOn", settings.gameObject).gameObject);
+            Set(settings, f + "ButtonOff", Btn(f + "ButtonOff", settings.gameObject).gameObject);
+        }
+        FillUi(Add<SettingsDialogTextSetter>(settings.gameObject));
         var exit = Dialog<DialogController>(uic, "exitDialog");
         Add<ExitDialogController>(exit.gameObject);
         FillUi(Add<ExitDialogTextSetter>(exit.gameObject));

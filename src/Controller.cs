@@ -300,8 +300,6 @@ public class Controller : MonoBehaviour
 	{
 		if (IsMoving)
 		{
-			float scoreFactor = collectibleUIController.scoreX2.ItemActive() ? 2f : 1f;
-
 			// Distance traveled
 			float ddistance = distance - lastScoreDistance;
 
@@ -313,7 +311,8 @@ public class Controller : MonoBehaviour
 
 			// Scoring slows when progress is slow. Moving 0.4 in 0.1 s gives a ratio of 0.4 / 0.8
 			// = 0.5, so 0.2 counts. At 8 units/s or faster the full distance counts.
-			score += scoreFactor * (cdistance * GetScoreFactor ());
+			// GetScoreFactor already doubles for score x2.
+			score += cdistance * GetScoreFactor ();
 
 			lastScoreDistance = distance;
 			lastScoreTime = GameTime.GameRunningTime;

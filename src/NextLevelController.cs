@@ -92,11 +92,12 @@ public class NextLevelController : MonoBehaviour {
     public void Update()
     {
         if (isNotFinished) {
+            // The score first, so the frame that reaches the total also fills the bar to it.
+            UpdateCurrentScore();
             if (!noMorLevels)
             {
                 UpdateCurrentProgress();
             }
-            UpdateCurrentScore();
         }
     }
 

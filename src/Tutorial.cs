@@ -68,6 +68,8 @@ public class Tutorial : Photon.PunBehaviour {
 		);
 
 		FindObjectOfType<Chat>().SetOnlineStatus(2, null);
+		// The tutorial's result is fixed: at most 5 points, times 3, which completes level 4.
+		UpdateIngameStats();
 		// Player automatically goes to final position
 		playerController.autopilot.AddRelayPoint(finishPoints[0]);
 		playerController.autopilot.FinalDestinationReachedCallback = new Autopilot.FinalDestinationReached(FinalDestinationReached);

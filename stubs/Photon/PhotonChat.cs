@@ -44,7 +44,7 @@ namespace ExitGames.Client.Photon.Chat
     {
         readonly IChatClientListener listener;
         Wire wire;
-        string failure;
+        string userId, failure;
 
         public ChatClient(IChatClientListener listener)
         {
@@ -54,7 +54,6 @@ namespace ExitGames.Client.Photon.Chat
 
         public string ChatRegion { get; set; } = "EU";
         public ChatState State { get; private set; }
-        public string UserId { get; private set; }
         public bool CanChat { get { return State == ChatState.ConnectedToFrontEnd; } }
 
         public bool Connect(string appId, string appVersion, AuthenticationValues authValues)
@@ -64,10 +63,10 @@ namespace ExitGames.Client.Photon.Chat
                 listener.DebugReturn(DebugLevel.WARNING, "Connect() failed: already connected or connecting");
                 return false;
             }
-            UserId = authValues == null ? null : authValues.UserId;
+            userId = authValues == null ? null : authValues.UserId;
             wire = Wire.Open(PhotonNetwork.ServerAddress);
             failure = wire.Error;
-            wire.Send(new JsonObject { ["t"] = "chatHello", ["user"] = UserId });
+            wire.Send(new JsonObject { ["t"] = "chatHello", ["user"] = userId });
             State = ChatState.ConnectingToFrontEnd;
             return true;
         }
@@ -82,8 +81,13 @@ namespace ExitGames.Client.Photon.Chat
         public void Service()
         {
             string line;
-            while (wire != null && wire.TryReceive(out line))
+            while (wire != null)
             {
+                if (!wire.TryReceive(out line))
+                {
+                    if (State == ChatState.ConnectingToFrontEnd && wire.WaitForLine(1000)) continue;
+                    break;
+                }
                 if (line[0] == '#')
                 {
                     wire = null;

@@ -136,7 +136,6 @@ public class PhotonStream
     }
 
     public bool isWriting { get { return writing; } }
-    public bool isReading { get { return !writing; } }
 
     public void SendNext(object obj)
     {

@@ -26,7 +26,7 @@ public static class PhotonNetwork
     static readonly Dictionary<int, PhotonView> views = new Dictionary<int, PhotonView>();
     static readonly Dictionary<Type, MethodInfo> serializers = new Dictionary<Type, MethodInfo>();
     static readonly List<string> later = new List<string>();
-    static int lastViewNumber, frames;
+    static int lastViewNumber, frames, awaiting;
     internal static int pendingViewId, pendingOwner;
     internal static GameObject pendingPrefab;
 
@@ -98,7 +98,7 @@ public static class PhotonNetwork
         }
         wire = Wire.Open(ServerAddress);
         if (wire.Error != null) Debug.LogWarning("Photon: cannot connect to " + ServerAddress + ": " + wire.Error);
-        wire.Send(new JsonObject { ["t"] = "hello", ["name"] = local.name });
+        Request(new JsonObject { ["t"] = "hello", ["name"] = local.name });
         return true;
     }
 
@@ -121,7 +121,7 @@ public static class PhotonNetwork
             Debug.LogWarning("JoinLobby() failed: not connected to the master server (state " + connectionState + (current != null || joining ? ", in a room" : "") + ")");
             return false;
         }
-        wire.Send(new JsonObject { ["t"] = "lobby" });
+        Request(new JsonObject { ["t"] = "lobby" });
         return true;
     }
 
@@ -139,7 +139,7 @@ public static class PhotonNetwork
             return true;
         }
         if (!CanJoin("CreateRoom")) return false;
-        wire.Send(new JsonObject
+        Request(new JsonObject
         {
             ["t"] = "create", ["room"] = roomName, ["props"] = Codec.EncodeProps(roomOptions.CustomRoomProperties),
             ["open"] = roomOptions.IsOpen, ["visible"] = roomOptions.IsVisible, ["max"] = (int)roomOptions.MaxPlayers
@@ -151,7 +151,7 @@ public static class PhotonNetwork
     {
         if (offline) return CreateRoom(roomName);
         if (!CanJoin("JoinRoom")) return false;
-        wire.Send(new JsonObject { ["t"] = "join", ["room"] = roomName });
+        Request(new JsonObject { ["t"] = "join", ["room"] = roomName });
         return true;
     }
 
@@ -159,8 +159,14 @@ public static class PhotonNetwork
     {
         if (offline) return CreateRoom(null);
         if (!CanJoin("JoinRandomRoom")) return false;
-        wire.Send(new JsonObject { ["t"] = "random" });
+        Request(new JsonObject { ["t"] = "random" });
         return true;
+    }
+
+    static void Request(JsonObject message)
+    {
+        awaiting++;
+        wire.Send(message);
     }
 
     static bool CanJoin(string what)
@@ -191,7 +197,7 @@ public static class PhotonNetwork
         LeaveLocally();
         joining = false;
         leaving = true;
-        wire.Send(new JsonObject { ["t"] = "leave" });
+        Request(new JsonObject { ["t"] = "leave" });
         return true;
     }
 
@@ -297,6 +303,7 @@ public static class PhotonNetwork
         wire.Close();
         wire = null;
         welcomed = lobby = joining = leaving = false;
+        awaiting = 0;
         roomList = new RoomInfo[0];
         if (current != null) LeaveLocally();
     }
@@ -312,13 +319,21 @@ public static class PhotonNetwork
         }
         string line;
         Wire w;
-        while ((w = wire) != null && w.TryReceive(out line))
+        while ((w = wire) != null)
         {
+            if (!w.TryReceive(out line))
+            {
+                if (awaiting > 0 && w.WaitForLine(1000)) continue;
+                awaiting = 0;
+                break;
+            }
             try { Handle(line); }
             catch (Exception e) { Debug.LogError("Photon: handling " + (line.Length > 200 ? line.Substring(0, 200) : line) + ": " + e); }
         }
         if (frames % 6 == 0) SerializeViews();
     }
+
+    static readonly string[] Answers = { "welcome", "lobby", "joined", "createFailed", "joinFailed", "randomFailed", "left" };
 
     static void Handle(string line)
     {
@@ -335,6 +350,7 @@ public static class PhotonNetwork
         }
         JsonObject m = JsonNode.Parse(line).AsObject();
         string t = (string)m["t"];
+        if (awaiting > 0 && Answers.Contains(t)) awaiting--;
         switch (t)
         {
             case "welcome":

@@ -1,6 +1,8 @@
 // Stand-in for Photon's client transport (ExitGames.Client.Photon peer): one TCP connection to the
 // stand-in server (stubs/PhotonServer) carrying one JSON object per line. A background thread reads
-// lines into a queue that the PUN client (on each frame) and ChatClient.Service empty. Markers
+// lines into a queue that the PUN client (on each frame) and ChatClient.Service empty; while a
+// request (connect, lobby, join, leave) awaits its answer they wait for it, up to a second, so
+// that frames running faster than the clock still get answers in order. Markers
 // "#fail" (no connection), "#closed" (server closed it) and "#error" (read failed) end the queue.
 // Values keep their types on the wire as [type, value] pairs: i int, f float, d double, l long,
 // b bool, s string, v Vector3, q Quaternion, n null; enums go as ints.
@@ -18,6 +20,7 @@ namespace ExitGames.Client.Photon
     internal sealed class Wire
     {
         readonly ConcurrentQueue<string> inbox = new ConcurrentQueue<string>();
+        readonly object gate = new object();
         TcpClient tcp;
         StreamWriter writer;
         volatile bool closed;
@@ -44,7 +47,7 @@ namespace ExitGames.Client.Photon
             {
                 w.Error = (e.InnerException ?? e).Message;
                 w.closed = true;
-                w.inbox.Enqueue("#fail");
+                w.Put("#fail");
             }
             return w;
         }
@@ -56,13 +59,28 @@ namespace ExitGames.Client.Photon
             {
                 var r = new StreamReader(s, Encoding.UTF8);
                 string line;
-                while ((line = r.ReadLine()) != null) inbox.Enqueue(line);
+                while ((line = r.ReadLine()) != null) Put(line);
             }
             catch (Exception) { end = "#error"; }
-            if (!closed) { closed = true; inbox.Enqueue(end); }
+            if (!closed) { closed = true; Put(end); }
+        }
+
+        void Put(string line)
+        {
+            lock (gate) { inbox.Enqueue(line); Monitor.PulseAll(gate); }
         }
 
         public bool TryReceive(out string line) { return inbox.TryDequeue(out line); }
+
+        /// <summary>Blocks until a line is queued or the time is up.</summary>
+        public bool WaitForLine(int milliseconds)
+        {
+            lock (gate)
+            {
+                if (inbox.IsEmpty) Monitor.Wait(gate, milliseconds);
+                return !inbox.IsEmpty;
+            }
+        }
 
         public void Send(JsonObject message)
         {
@@ -73,7 +91,7 @@ namespace ExitGames.Client.Photon
 
         public void Close()
         {
-            if (!closed) { closed = true; inbox.Enqueue("#closed"); }
+            if (!closed) { closed = true; Put("#closed"); }
             try { tcp?.Close(); } catch (Exception) { }
         }
     }

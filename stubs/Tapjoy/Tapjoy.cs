@@ -1,6 +1,6 @@
 // Stand-in for the Tapjoy SDK for Unity (TapjoyUnity): no ad network here. Installing the Android
-// binding only records and prints that it was installed; TapjoyAnalytics is the analytics
-// component type that DravodexAnalytics holds a field of.
+// binding records and prints that it was installed and asks the game's runtime callbacks for the
+// user id; TapjoyAnalytics is the analytics component type that DravodexAnalytics holds a field of.
 using UnityEngine;
 
 namespace TapjoyUnity
@@ -24,6 +24,10 @@ namespace TapjoyUnity.Internal
             if (Instance != null) return;
             Instance = new ApiBindingAndroid();
             Debug.Log("Tapjoy: Android API binding installed");
+            // The runtime asks the game's callbacks (its TapjoyRuntimeCallbacks class) for the user id.
+            foreach (var t in typeof(ApiBindingAndroid).Assembly.GetTypes())
+                if (t.IsSubclassOf(typeof(TapjoyRuntimeCallbacks)) && !t.IsAbstract)
+                    Debug.Log("Tapjoy: user id from " + t.Name + ": \"" + ((TapjoyRuntimeCallbacks)System.Activator.CreateInstance(t)).GetFyberUserId() + "\"");
         }
     }
 }

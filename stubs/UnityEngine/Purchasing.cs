@@ -140,7 +140,11 @@ namespace UnityEngine.Purchasing
 
             public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }
 
-            public void RestoreTransactions(Action<bool> callback) { callback(true); }
+            public void RestoreTransactions(Action<bool> callback)
+            {
+                Debug.Log("store: restore transactions: nothing to restore");
+                callback(true);
+            }
         }
     }
 }
