@@ -92,21 +92,24 @@ public static class Program
         return true;
     }
 
-    // What a button's On Click does: "press Type.Method [args]", or "Type[i].Method" for the i-th
-    // active one. A button may target a manager on an inactive object (e.g. the connection manager
+    // What a button's On Click does: "press Type.Method [args]", "Type[i].Method" for the i-th
+    // active one, "Type@object.Method" for the one on the object of that name (e.g.
+    // DialogController@infoDialog.Hide, a dialog's Close button). A button may target a manager on an inactive object (e.g. the connection manager
     // after it connected), so such a one is taken when no active one exists (never hidden UI).
     static void Press(string[] p)
     {
         int dot = p[0].LastIndexOf('.');
         string tn = p[0].Substring(0, dot), mn = p[0].Substring(dot + 1);
-        int index = 0, br = tn.IndexOf('[');
+        int index = 0, br = tn.IndexOf('['), at = tn.IndexOf('@');
+        string on = null;
+        if (at >= 0) { on = tn.Substring(at + 1); tn = tn.Substring(0, at); }
         if (br >= 0) { index = int.Parse(tn.Substring(br + 1, tn.Length - br - 2), Inv); tn = tn.Substring(0, br); }
         Type t = typeof(Controller).Assembly.GetTypes().FirstOrDefault(x => x.Name == tn && typeof(Component).IsAssignableFrom(x));
         if (t == null) { Console.WriteLine("error: no type " + tn); return; }
-        var all = UnityEngine.Object.FindObjectsOfType(t).Cast<Component>().ToList();
+        var all = UnityEngine.Object.FindObjectsOfType(t).Cast<Component>().Where(c => on == null || c.name == on).ToList();
         if (all.Count == 0)
-            all = EngineHost.AllObjects.Where(Scene.Pressable).SelectMany(o => o.GetComponents<Component>()).Where(c => t.IsInstanceOfType(c)).ToList();
-        if (all.Count <= index) { Console.WriteLine("error: no " + (all.Count == 0 ? "active " : "such ") + tn); return; }
+            all = EngineHost.AllObjects.Where(Scene.Pressable).SelectMany(o => o.GetComponents<Component>()).Where(c => t.IsInstanceOfType(c) && (on == null || c.name == on)).ToList();
+        if (all.Count <= index) { Console.WriteLine("error: no " + (all.Count == 0 ? "active " : "such ") + tn + (on == null ? "" : "@" + on)); return; }
         Component target = all[index];
         string[] args = p.Skip(1).ToArray();
         MethodInfo m = t.GetMethods(BindingFlags.Public | BindingFlags.Instance)

@@ -3,7 +3,6 @@
 // in which every Awake finds what it looks up (EndScene wakes them in creation order).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneUtil;
@@ -54,7 +53,7 @@ public static class Scene
         music.clip = Clip("music");
         music.loop = true;
 
-        BuildUi(mm, analytics);
+        BuildUi();
 
         // The game controller and what lives on its object.
         var gc = Make("GameController", null, "GameController");
@@ -154,7 +153,7 @@ public static class Scene
     static BoostsController boosts;
     static Component ratingDialog;
 
-    static void BuildUi(MultiplayerManager mm, DravodexAnalytics analytics)
+    static void BuildUi()
     {
         ui = Make("UI");
         // The tutorial's clues are its children: they hide with it when the tutorial ends.

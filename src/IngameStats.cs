@@ -59,7 +59,7 @@ public class IngameStats {
         if (isNotSaved) {
             IAPController.iapc.AddCoins(GetTotalCoins());
             IAPController.iapc.AddGems(GetTotalGems());
-            GameStats.gs.Highscore = GetTotalScore();
+            GameStats.gs.Highscore = Mathf.Max(GameStats.gs.Highscore, GetTotalScore());
             IAPController.iapc.Save();
             GameStats.gs.SaveAll();
             isNotSaved = false;

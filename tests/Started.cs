@@ -118,14 +118,24 @@ public sealed class Started : IDisposable {
 
 /// <summary>The Photon server stand-in, run on a free port of this machine.</summary>
 public sealed class Server : IDisposable {
-	readonly Process process;
+	Process process;
 	public readonly int Port;
 
 	public Server() {
+		Port = FreePort();
+		Start();
+	}
+
+	public static int FreePort() {
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
-		Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
+		return port;
+	}
+
+	/// <summary>Starts the server (again, after Stop) on its port.</summary>
+	public void Start() {
 		process = Started.Launch("PhotonServer.dll", null, new[] { "--port", Port.ToString() });
 		process.OutputDataReceived += (s, e) => { };
 		process.ErrorDataReceived += (s, e) => { };
@@ -141,16 +151,26 @@ public sealed class Server : IDisposable {
 				Thread.Sleep(100);
 			}
 		}
+		Stop();
 		throw new Exception("the server stand-in did not start");
 	}
 
 	public string Address { get { return "127.0.0.1:" + Port; } }
 
-	public void Dispose() {
+	/// <summary>Ends the server, closing every connection to it.</summary>
+	public void Stop() {
+		if (process == null) {
+			return;
+		}
 		if (!process.HasExited) {
 			process.Kill(true);
 		}
 		process.WaitForExit();
 		process.Dispose();
+		process = null;
+	}
+
+	public void Dispose() {
+		Stop();
 	}
 }
