@@ -147,11 +147,12 @@ public static class TrackScene
         return b;
     }
 
-    // The finish line 1 unit above TILE_1's start: crossing its band hands the runner to the
-    // autopilot, which takes it through one relay point to its finish slot.
+    // The finish line at TILE_1's start (Controller.RunToTheEnd puts an overdue runner 0.001 into
+    // it): crossing its band hands the runner to the autopilot, which takes it through one relay
+    // point to its finish slot.
     static void Finish(GameObject tile, TileProp tp)
     {
-        var fl = Pic("FinishLine", tile, Paint(576, 32, (x, y) => true, new Vector2(0.5f, 0f)), 0f, 1f, -0.1f);
+        var fl = Pic("FinishLine", tile, Paint(576, 32, (x, y) => true, new Vector2(0.5f, 0f)), 0f, 0f, -0.1f);
         var fla = Add<FinishLineAutopilot>(fl);
         Set(fla, "tileProp", tp);
         fla.relayPoints = new[] { Point(tile, "Relay", 0f, 2f, false) };

@@ -92,7 +92,7 @@ public class FBPicLoader : MonoBehaviour
                 Debug.Log("file loaded!");
                 pics[userId] = Sprite.Create(picture, new Rect(0, 0, picture.width, picture.height), new Vector2(0.5f, 0.5f));
                 isNotLoading = true;
-                pld(userId);
+                if (null != pld) pld(userId);
             } else
             {
                 Debug.Log("file corrupted, delete now and try to load from internet again!");

@@ -73,7 +73,7 @@ public class MultiplayerManager : Photon.PunBehaviour {
 	/// client that may have been paused; a lone player keeps it.
 	/// </summary>
 	public void OnApplicationFocus(bool pauseStatus){
-		if(!pauseStatus){
+		if(pauseStatus){
 			if(PhotonNetwork.inRoom){
 				if(PhotonNetwork.isMasterClient){
 					if(1 != PhotonNetwork.playerList.Length)

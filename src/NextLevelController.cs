@@ -199,5 +199,7 @@ public class NextLevelController : MonoBehaviour {
         scoreText.text = IngameStats.GetIGS().GetTotalScore().ToString();
         gemsToUnlock.text = "0";
         IngameStats.GetIGS().Save();
+        // The run's stats were saved when counting started, so that Save does nothing here.
+        GameStats.gs.SaveAll();
     }
 }

@@ -7,20 +7,26 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The training race, the tutorial, the developer keys and the effects, played through the start.</summary>
+/// <summary>Training race, tutorial, developer keys and effects, through the start.</summary>
 public class RaceTests {
 	static float Num(string screen, string pattern) {
 		return float.Parse(Regex.Match(screen, pattern).Groups[1].Value, CultureInfo.InvariantCulture);
 	}
 
-	static string Profile(string screen) {
-		Match m = Regex.Match(screen, @"profile: (level \d+ \| progress [\d.]+ \| highscore \d+) \| runs \d+ \| (gems \d+ \| coins \d+)");
-		return m.Groups[1].Value + " " + m.Groups[2].Value;
+	static void Has(string screen, params string[] parts) {
+		foreach (string part in parts) {
+			Assert.Contains(part, screen);
+		}
 	}
 
-	// Holds the runner at the top of the screen (lifting and touching again after each death) until the results show.
+	// Level, progress, high score, gems and coins (the run count grows with each start).
+	static string Profile(string screen) {
+		return Regex.Replace(Regex.Match(screen, "profile: .*").Value, @"runs \d+", "");
+	}
+
+	// Holds the runner at the top of the screen (touching again after each death) until the results show.
 	static string Race(Started game) {
-		string s = game.Screen("release", "touch 540 1500", "wait 1");
+		string s = "";
 		for (int i = 0; i < 120 && !s.Contains("dialogs: gameFinished"); i++) {
 			s = game.Screen("release", "touch 540 1500", "wait 1");
 		}
@@ -40,20 +46,15 @@ public class RaceTests {
 		using (Started game = Menu(server, data)) {
 			game.Screen(Enumerable.Repeat("key .", 9).ToArray());
 			string s = game.Screen("press MainMenuDialogController.PlaySinglePlayer");
-			Assert.Contains("countDownText: 3", s);
-			Assert.Contains("played sound: beep", s);
-			s = game.Screen("wait 3.1");
-			Assert.Contains("countDownText: GO!", s);
-			Assert.Contains("played sound: go", s);
+			Has(s, "countDownText: 3", "played sound: beep");
+			Has(game.Screen("wait 3.1"), "countDownText: GO!", "played sound: go");
 			s = game.Screen("touch 540 347", "move 540 1500", "wait 1");
 			Assert.Contains("fill Speedometer/plusSpeed: 1", s);
 			Assert.Matches(@"hud: gems \d+ \| coins \d+ \| score \d+ \| time [\d.]+s", s);
 			Assert.Matches(@"runner: .*\| marker 0\.0[1-9] \| moving", s);
-			// Off the line: death with its sound, mark and a shaken camera; two seconds on, revived with shield and wings.
+			// Off the line: dead, camera shaken; revived 2 s on with 3 s of shield (lasts 6 s) and wings (5 s).
 			s = game.Screen("move 900 1500", "wait 0.05");
-			Assert.Contains("race: PlayerIsDead", s);
-			Assert.Contains("dead | death mark", s);
-			Assert.Contains("played sound: gameOver", s);
+			Has(s, "race: PlayerIsDead", "dead | death mark", "played sound: gameOver");
 			Assert.DoesNotContain("camera (0, 5.12, -10)", s);
 			s = game.Screen("wait 2.2");
 			Assert.Contains("played sound: continueGame", s);
@@ -66,33 +67,22 @@ public class RaceTests {
 			Assert.Equal(Num(s, @"distance ([\d.]+)"), Num(later, @"distance ([\d.]+)"));
 
 			s = Race(game);
-			Assert.Contains("autopilot", s);
-			Assert.Contains("finishPoisText: 1", s);
-			Assert.Contains("multiplierText: x1", s);
-			Assert.Matches(@"gemsText: \d+", s);
-			Assert.Matches(@"coinsText: \d+", s);
+			Has(s, "autopilot", "finishPoisText: 1", "multiplierText: x1", "Level unlocked!", "fill UI/gameFinished/coverImage: 0\n", "profile: level 6 | progress 0 |");
+			Assert.Matches(@"gemsText: \d+\n(.*\n)*.*coinsText: \d+", s);
 			Assert.Equal(Num(game.Output, @"report score (\d+) on"), Num(s, @"scoreText: (\d+)"));
 			Assert.Contains("New score posted", game.Output);
-			Assert.Contains("Level unlocked!", s);
-			Assert.Contains("fill UI/gameFinished/coverImage: 0\n", s);
-			Assert.Contains("profile: level 6 | progress 0 |", s);
 
-			s = game.Screen("press RunFinishedDialogController.PlayAgain");
-			Assert.Contains("countDownText: 3", s);
-			Assert.Contains("distance 0 of 158.72", s);
+			Has(game.Screen("press RunFinishedDialogController.PlayAgain"), "countDownText: 3", "distance 0 of 158.72");
 			game.Screen("key +", "key +", "key +", "key +", "wait 3.1", "touch 540 347", "move 540 1500");
 			s = Race(game);
 			Assert.DoesNotContain("Level unlocked!", s);
 			float price = Num(s, @"gemsToUnlock: (\d+)"), gems = Num(s, @"\| gems (\d+) \| coins");
-			s = game.Screen("press NextLevelController.UnlockNextLevel");
-			Assert.Contains("notEnoughGemsInfoDialog", s);
+			Assert.Contains("notEnoughGemsInfoDialog", game.Screen("press NextLevelController.UnlockNextLevel"));
 			s = game.Screen("key y", "key y", "key y", "press NextLevelController.UnlockNextLevel");
-			Assert.Contains("Level unlocked!", s);
-			Assert.Contains("profile: level 11 | progress 0 |", s);
+			Has(s, "Level unlocked!", "profile: level 11 | progress 0 |");
 			Assert.Equal(gems + 45 - price, Num(s, @"\| gems (\d+) \| coins"));
 			s = game.Screen("press RunFinishedDialogController.BackToMainMenu", "wait 2");
-			Assert.Contains("dialogs: mainMenu", s);
-			Assert.Contains("photon: Connected | in lobby", s);
+			Has(s, "dialogs: mainMenu", "photon: Connected | in lobby");
 			saved = Profile(s);
 			Assert.DoesNotContain("Exception", game.Quit());
 		}
@@ -106,9 +96,7 @@ public class RaceTests {
 		using (Server server = new Server()) {
 			using (Started game = new Started("--data", Started.NewDataFolder(), "--server", server.Address)) {
 				string s = game.Screen("wait 3");
-				Assert.Contains("dialogs: initialClues", s);
-				Assert.Contains("touchMeText: Touch me", s);
-				Assert.Contains("offline | room sproom", s);
+				Has(s, "dialogs: initialClues", "touchMeText: Touch me", "offline | room sproom");
 				s = game.Screen("touch 540 347", "move 540 1500", "wait 0.5");
 				Assert.DoesNotContain("initialClues", s);
 				bool seen = false;
@@ -123,21 +111,14 @@ public class RaceTests {
 					}
 				}
 				Assert.True(seen);
-				s = game.Screen("wait 4");
-				Assert.Contains("multiplierText: x3", s);
-				Assert.Contains("scoreText: 15", s);
-				Assert.Contains("Level unlocked!", s);
-				s = game.Screen("press Tutorial.BackToMainMenu", "wait 2");
-				Assert.Contains("dialogs: mainMenu", s);
-				Assert.Contains("photon: Connected | in lobby", s);
-				Assert.Contains("profile: level 5 |", s);
+				// Finishing gives a fixed result that completes the first level, as skipping does.
+				Has(game.Screen("wait 4"), "multiplierText: x3", "scoreText: 15", "Level unlocked!");
+				Has(game.Screen("press Tutorial.BackToMainMenu", "wait 2"), "dialogs: mainMenu", "photon: Connected | in lobby", "profile: level 5 |");
 			}
 			using (Started game = Menu(server, Started.NewDataFolder())) {
 				string s = game.Screen("wait 1");
-				Assert.Contains("dialogs: mainMenu", s);
+				Has(s, "dialogs: mainMenu", "profile: level 5 |", "photon: Connected | in lobby");
 				Assert.DoesNotContain("initialClues", s);
-				Assert.Contains("profile: level 5 |", s);
-				Assert.Contains("photon: Connected | in lobby", s);
 			}
 		}
 	}
@@ -145,13 +126,12 @@ public class RaceTests {
 	[Fact]
 	public void DeveloperKeysChangeRaceProfileAndChallenge() {
 		string data = Started.NewDataFolder();
-		using (Server server = new Server())
+		using Server server = new Server();
 		using (Started game = Menu(server, data)) {
 			string s = game.Screen("press MainMenuDialogController.PlaySinglePlayer", "wait 3.1", "touch 540 347", "move 540 700", "wait 1");
 			Assert.True(Num(s, @"distance ([\d.]+)") > 0);
 			float gems = Num(s, @"\| gems (\d+) \| coins"), coins = Num(s, @"\| coins (\d+)\n");
-			s = game.Screen("key n");
-			Assert.Contains("distance 0 of", s);
+			Assert.Contains("distance 0 of", game.Screen("key n"));
 			Assert.Contains("create game level 5 with 31 tiles", game.Output);
 			s = game.Screen("key +", "key l", "key -", "key .", "key .", "key ,", "key y", "key z");
 			Assert.Contains("profile: level 6 | progress 0.1 |", s);
@@ -159,14 +139,12 @@ public class RaceTests {
 			Assert.Equal(coins + 100, Num(s, @"\| coins (\d+)\n"));
 			Assert.Contains("PROG_CHAR(Clone)/No/Text", game.Screen("key c"));
 			s = game.Screen("key 1", "key 2", "key 3", "key 4", "key 5", "key 6", "key 7", "key 8", "key r");
-			Assert.Matches(@"challenge day: -?\d+\s+challenge day: -?\d+\s+next char: -?\d+\s+next char: -?\d+", game.Output);
-			Assert.Contains("challenge started time:", game.Output);
-			Assert.Contains("challenge ended time:", game.Output);
+			Assert.Matches(@"challenge started time: .*\s+.*\s+challenge ended time: .*\s+.*\s+challenge day: -?\d+\s+challenge day: -?\d+\s+next char: -?\d+\s+next char: -?\d+", game.Output);
 			Assert.Contains("profile: level 4 | progress 0 | highscore 0 | runs 0 |", s);
 			game.Screen("key d");
 		}
 		// With every pref deleted, the next start is a first launch again.
-		using (Started again = new Started("--data", data)) {
+		using (Started again = new Started("--data", data, "--server", server.Address)) {
 			Assert.Contains("dialogs: initialClues", again.Screen("wait 3"));
 		}
 	}
@@ -176,9 +154,7 @@ public class RaceTests {
 		using (Server server = new Server())
 		using (Started game = Menu(server, Started.NewDataFolder())) {
 			game.Screen("wait 3", "press MainMenuDialogController.PlaySinglePlayer", "wait 3.1", "touch 540 347", "move 540 1500");
-			for (int i = 0; i < 15; i++) {
-				game.Screen("release", "touch 540 1500", "wait 1");
-			}
+			for (int i = 0; i < 15; i++) game.Send("release", "touch 540 1500", "wait 1");
 			string output = game.Quit();
 			Assert.DoesNotContain("Exception", output);
 			Assert.DoesNotContain("error:", output);
@@ -186,7 +162,7 @@ public class RaceTests {
 	}
 }
 
-/// <summary>The rules under the race, on the game's own classes and the start's track originals.</summary>
+/// <summary>The rules under the race, on the game's classes and the start's track originals.</summary>
 [Collection("engine")]
 public class RaceRuleTests : IDisposable {
 	readonly HashSet<GameObject> before;
@@ -216,19 +192,15 @@ public class RaceRuleTests : IDisposable {
 		o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, null);
 	}
 
-	static T Item<T>() where T : CollectibleProgressController {
-		return new GameObject(typeof(T).Name).AddComponent<T>();
-	}
-
 	[Fact]
 	public void SpeedGrowsWithDistanceAndHasteAndScoreX2Doubles() {
 		GameObject go = new GameObject("controller");
 		go.SetActive(false);
 		Controller c = go.AddComponent<Controller>();
 		c.collectibleUIController = go.AddComponent<CollectibleUIController>();
-		HasteCollectibleProgressController haste = Item<HasteCollectibleProgressController>();
+		HasteCollectibleProgressController haste = new GameObject("haste").AddComponent<HasteCollectibleProgressController>();
 		c.collectibleUIController.haste = haste;
-		c.collectibleUIController.scoreX2 = Item<CollectibleProgressController>();
+		c.collectibleUIController.scoreX2 = new GameObject("x2").AddComponent<CollectibleProgressController>();
 		GameStats.GetGameStats(false).ResetAll();
 		GameStats.gs.SetLevel(6);
 		SceneUtil.Set(c, "gameStats", GameStats.gs);
@@ -272,9 +244,7 @@ public class RaceRuleTests : IDisposable {
 		Assert.Equal(7, picks.Distinct().Count());
 		Game game = new Game(6);
 		string[] track = game.GetAllTiles();
-		Assert.Equal(32, track.Length);
-		Assert.Equal("TILE_0", track[0]);
-		Assert.Equal("TILE_1", track[31]);
+		Assert.Equal(new[] { 32, 0, 31 }, new[] { track.Length, Array.IndexOf(track, "TILE_0"), Array.LastIndexOf(track, "TILE_1") });
 		// Every racer of a room builds the same track from the master's JSON.
 		Assert.Equal(track, new Game(game.ToJson()).GetAllTiles());
 	}
@@ -286,7 +256,7 @@ public class RaceRuleTests : IDisposable {
 		return null;
 	}
 
-	// What the setter puts on a tile ending at each distance: a gem or power-up on the tile's slot, or coins.
+	// What the setter puts on a tile ending at each distance: a gem or power-up, or coins.
 	List<(float, string)> Place(AdvanceCollectiblesSetter setter, int count) {
 		TileProp tile = cache.GetObject("TILE_3").GetComponent<TileProp>();
 		List<(float, string)> placed = new List<(float, string)>();
@@ -321,7 +291,7 @@ public class RaceRuleTests : IDisposable {
 				Assert.NotEqual(items[i - 1].Item2, items[i].Item2);
 			}
 		}
-		// About one gem in ten chances, a chance at each of the checkpoints a race passes.
+		// A one in ten chance at each checkpoint passed.
 		Assert.InRange(gems, 20, 80);
 		setter.AreOnlyPowerUpsEnabled = true;
 		Assert.All(Place(setter, 150), p => Assert.Contains(p.Item2, powerUps));
@@ -337,9 +307,8 @@ public class RaceRuleTests : IDisposable {
 			tiles.position = new Vector3(0f, -total * i / 300, 0f);
 			tiles.UpdateTiles();
 		}
-		TileProp finish = tiles.GetNextTile(-1f);
-		Assert.Equal("TILE_1", finish.tag);
-		Assert.Equal(total, finish.StartsAtDistance, 2);
+		Assert.Equal("TILE_1", tiles.GetNextTile(-1f).tag);
+		Assert.Equal(total, tiles.GetNextTile(-1f).StartsAtDistance, 2);
 		Assert.Equal(0f, tiles.GetNextTileStartPosition(-1f), 2);
 		tiles.DestroyTiles();
 

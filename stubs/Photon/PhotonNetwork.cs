@@ -21,7 +21,7 @@ public static class PhotonNetwork
     static Wire wire;
     static bool welcomed, lobby, joining, leaving, offline;
     static readonly PhotonPlayer local = new PhotonPlayer(-1, "", null);
-    static Room current;
+    static Room current, leftRoom;   // leftRoom: the one being left, still readable as PUN's room until the server confirms
     static RoomInfo[] roomList = new RoomInfo[0];
     static readonly Dictionary<int, PhotonView> views = new Dictionary<int, PhotonView>();
     static readonly Dictionary<Type, MethodInfo> serializers = new Dictionary<Type, MethodInfo>();
@@ -65,7 +65,7 @@ public static class PhotonNetwork
 
     public static bool insideLobby { get { return lobby && !offline; } }
     public static bool inRoom { get { return current != null; } }
-    public static Room room { get { return current; } }
+    public static Room room { get { return current ?? leftRoom; } }
     public static PhotonPlayer player { get { return local; } }
 
     public static PhotonPlayer[] playerList
@@ -78,7 +78,7 @@ public static class PhotonNetwork
         get { return current == null ? new PhotonPlayer[0] : current.actors.Values.Where(p => p != local).OrderBy(p => p.ID).ToArray(); }
     }
 
-    public static PhotonPlayer masterClient { get { return current == null ? null : GetActor(current.masterId); } }
+    public static PhotonPlayer masterClient { get { PhotonPlayer p = null; if (room != null) room.actors.TryGetValue(room.masterId, out p); return p; } }
 
     public static bool isMasterClient { get { return offline || (current != null && current.masterId == local.ID); } }
 
@@ -194,6 +194,7 @@ public static class PhotonNetwork
             Debug.LogWarning("LeaveRoom() failed: not in a room");
             return false;
         }
+        leftRoom = current;
         LeaveLocally();
         joining = false;
         leaving = true;
@@ -303,6 +304,7 @@ public static class PhotonNetwork
         wire.Close();
         wire = null;
         welcomed = lobby = joining = leaving = false;
+        leftRoom = null;
         awaiting = 0;
         roomList = new RoomInfo[0];
         if (current != null) LeaveLocally();
@@ -385,6 +387,7 @@ public static class PhotonNetwork
                 return;
             case "left":
                 leaving = false;
+                leftRoom = null;
                 EngineHost.Broadcast("OnLeftRoom");
                 EngineHost.Broadcast("OnConnectedToMaster");
                 return;
