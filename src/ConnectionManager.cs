@@ -76,8 +76,8 @@ public class ConnectionManager : MonoBehaviour
 		foreach(Connector c in connectors)
 		{
 			// Only connectors still Connecting are polled, so a Disconnected one never changes
-			// again until Connect runs.
-			if(c.state == Connector.ConnectorState.Connecting)
+			// again until Connect runs; the Photon one also counts down the robot's pause.
+			if(c.state == Connector.ConnectorState.Connecting || c == photonConnector)
 			{
 				c.UpdateState();
 			}

@@ -116,9 +116,8 @@ public class PlayerLobbyManager : MonoBehaviour {
 				lobbyPlayers[j].gameObject.SetActive(false);
 			}
 
-			// Keeps refreshing until the scene has one PlayerController more than the Photon
-			// player list has entries.
-			if(PhotonNetwork.playerList.Length == pcs.Length - 1) {
+			// Keeps refreshing until every player in the room has its PlayerController.
+			if(PhotonNetwork.playerList.Length == pcs.Length) {
 				mustUpdatePlayerList = false;
 			}
 
