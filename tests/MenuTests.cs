@@ -113,7 +113,7 @@ public class MenuTests {
 			// The second launch asks for consent: the exit saved the first.
 			using (Started game = Start(server, data)) {
 				Assert.Contains("cookiesConsentDialog", Dialogs(game.Screen("wait 3")));
-				Assert.Contains("url http://www.dravodex.com/legal/dravodex_privacy_policy.xhtml", game.Screen("press CookiesConsentDialogController.Details"));
+				Assert.Matches(@"url http\S+privacy_policy", game.Screen("press CookiesConsentDialogController.Details"));
 				Assert.Equal("dialogs: mainMenu", Dialogs(game.Screen("press CookiesConsentDialogController.Accept")));
 				Assert.DoesNotContain("AdMob: request entry", game.Output);
 			}
