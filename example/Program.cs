@@ -48,9 +48,18 @@ public static class Program
         EngineHost.EndScene();
         EngineHost.RunInitializeMethods(false);
 
+        var lines = new System.Collections.Concurrent.BlockingCollection<string>();
+        new System.Threading.Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
         string line;
-        while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        while (!EngineHost.QuitRequested)
         {
+            // With --realtime the frames go on while no command comes, as on a device.
+            if (!lines.TryTake(out line, EngineHost.Realtime ? 0 : -1))
+            {
+                if (lines.IsCompleted) break;
+                EngineHost.Run(1 / 60f);
+                continue;
+            }
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) continue;
             try { if (!Command(line)) break; }
