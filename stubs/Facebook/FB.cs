@@ -19,7 +19,7 @@ namespace Facebook.Unity
     public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
@@ -161,7 +161,6 @@ namespace Facebook.Unity
         private static Result Graph(string query, HttpMethod method)
         {
             if (!IsLoggedIn) return Result.Fail("An active access token must be used to query the Graph API.");
-            if (method != HttpMethod.GET) return Result.Fail("Unsupported " + method + " request.");
             string[] parts = query.Split(new[] { '?' }, 2);
             string[] path = parts[0].Trim('/').Split('/');
             string[] fields = null;

@@ -11,7 +11,6 @@ namespace ExitGames.Client.Photon.Chat
         Uninitialized,
         ConnectingToFrontEnd,
         ConnectedToFrontEnd,
-        Disconnecting,
         Disconnected,
     }
 
@@ -69,13 +68,6 @@ namespace ExitGames.Client.Photon.Chat
             wire.Send(new JsonObject { ["t"] = "chatHello", ["user"] = userId });
             State = ChatState.ConnectingToFrontEnd;
             return true;
-        }
-
-        public void Disconnect()
-        {
-            if (wire == null) return;
-            State = ChatState.Disconnecting;
-            wire.Close();
         }
 
         public void Service()

@@ -17,9 +17,9 @@ namespace ExitGames.Client.Photon
         }
     }
 
-    public enum DebugLevel : byte { OFF = 0, ERROR = 1, WARNING = 2, INFO = 3, ALL = 5 }
+    public enum DebugLevel : byte { ERROR = 1, WARNING = 2 }
 
-    public enum ConnectionProtocol : byte { Udp = 0, Tcp = 1 }
+    public enum ConnectionProtocol : byte { Tcp = 1 }
 }
 
 public class NetworkingPeer

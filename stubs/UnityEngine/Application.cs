@@ -12,8 +12,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        // Follows the frames (which the host paces to the wall clock when asked).
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static int frameCount { get; private set; }
 
         internal static void Advance()
@@ -30,18 +28,12 @@ namespace UnityEngine
     {
         public static int width = 1080;
         public static int height = 1920;
-        public static float dpi = 420f;
-        public static int sleepTimeout;
     }
 
-    public enum RuntimePlatform { LinuxPlayer = 13, Android = 11, IPhonePlayer = 8 }
-
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
-        public static int targetFrameRate = -1;
-
         public static string persistentDataPath
         {
             get
@@ -52,11 +44,8 @@ namespace UnityEngine
             }
         }
 
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-        public static string version { get { return "1.0"; } }
         public static string bundleIdentifier { get { return "com.example.linegame"; } }
-        public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
 
         public static void OpenURL(string url)

@@ -62,5 +62,5 @@ namespace UnityEngine
         public RuntimeInitializeLoadType loadType { get; private set; }
     }
 
-    public enum SystemLanguage { English = 10, German = 15, Italian = 21, Unknown = 42 }
+    public enum SystemLanguage { German = 15 }
 }

@@ -63,13 +63,12 @@ namespace UnityEngine
                     Engine.Call(mb, Engine.Msgs(mb).start);
                 }
             Engine.RunPhase(snap, m => m.update);
-            Engine.RunCoroutines(false);
+            Engine.RunCoroutines();
             Engine.RunInvokes();
             Engine.RunPhase(snap, m => m.lateUpdate);
             GUI.BeginPass();
             Engine.RunPhase(Engine.components.ToArray(), m => m.onGUI);
             GUI.EndPass();
-            Engine.RunCoroutines(true);
             Engine.RunDestroys();
             PlayerPrefs.Flush();
             Input.EndFrame();
@@ -323,13 +322,6 @@ namespace UnityEngine
             }
         }
 
-        // After Behaviour.enabled changed: OnEnable or OnDisable (coroutines keep running, as in Unity).
-        internal static void Refresh(Behaviour b)
-        {
-            if (b.isEnabled && b.go.activeInHierarchy) Activate(b);
-            else Deactivate(b);
-        }
-
         // After an object's active state or parent changed: the messages of its whole subtree.
         internal static void RefreshTree(GameObject go)
         {
@@ -453,23 +445,19 @@ namespace UnityEngine
                 if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
                 co.waitFor = y;
                 co.yieldFrame = Time.frameCount;
-                if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
                 return;
             }
         }
 
-        internal static void RunCoroutines(bool endOfFrame)
+        internal static void RunCoroutines()
         {
             foreach (var co in coroutines.ToArray())
             {
                 if (co.done) continue;
                 if (co.owner.destroyed || !co.owner.go.activeInHierarchy) { co.done = true; continue; }
-                if (endOfFrame != (co.waitFor is WaitForEndOfFrame)) continue;
                 bool ready;
                 switch (co.waitFor)
                 {
-                    case WaitForEndOfFrame _: ready = true; break;
-                    case WaitForSeconds _: ready = co.yieldFrame < Time.frameCount && Time.time >= co.resumeAt; break;
                     case Coroutine other: ready = other.done; break;
                     case WWW www: ready = www.isDone; break;
                     default: ready = co.yieldFrame < Time.frameCount; break;

@@ -41,10 +41,7 @@ namespace UnityEngine
     public class GUISkin
     {
         public GUIStyle label = new GUIStyle();
-        public GUIStyle button = new GUIStyle();
     }
-
-    public class GUILayoutOption { }
 
     public static class GUI
     {
@@ -74,12 +71,5 @@ namespace UnityEngine
             clickUsed = true;
             return true;
         }
-    }
-
-    public static class GUILayout
-    {
-        public static void Label(string text, params GUILayoutOption[] options) { EngineHost.GuiLabels.Add(text); }
-
-        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Clicked(text); }
     }
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -66,34 +64,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-        public Component[] GetComponents(Type type) { return Collect(type, false, false, false).ToArray(); }
-
         public T[] GetComponents<T>() { return Cast<T>(Collect(typeof(T), false, false, false)); }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            var all = Collect(type, true, includeInactive, true);
-            return all.Count == 0 ? null : all[0];
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Collect(type, true, includeInactive, false).ToArray(); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Cast<T>(Collect(typeof(T), true, includeInactive, false)); }
-
-        public Component GetComponentInParent(Type type)
-        {
-            for (var t = trans; t != null; t = t.parentT)
-            {
-                if (!t.go.activeInHierarchy) continue;
-                var c = t.go.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
-
-        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 
         // Depth first, this object first; inactive objects only when asked.
         List<Component> Collect(Type type, bool children, bool includeInactive, bool firstOnly)
@@ -127,28 +98,11 @@ namespace UnityEngine
             return result;
         }
 
-        public static GameObject Find(string name)
-        {
-            foreach (var g in Engine.LiveObjects())
-                if (g.name == name && g.activeInHierarchy) return g;
-            return null;
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (var g in Engine.LiveObjects())
                 if (g.tag == tag && g.activeInHierarchy) return g;
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var found = new List<GameObject>();
-            foreach (var g in Engine.LiveObjects())
-                if (g.tag == tag && g.activeInHierarchy) found.Add(g);
-            return found.ToArray();
         }
     }
 }

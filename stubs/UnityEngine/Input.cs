@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
@@ -21,7 +21,7 @@ namespace UnityEngine
         static bool held, downEdge, upEdge, upPending, seenByFrame;
         static Vector2 pos, delta;
         static TouchPhase phase;
-        static readonly HashSet<string> keysDown = new HashSet<string>(), keysUp = new HashSet<string>();
+        static readonly HashSet<string> keysDown = new HashSet<string>();
 
         static string Key(string name) { return name.ToLowerInvariant(); }
 
@@ -43,10 +43,8 @@ namespace UnityEngine
 
         public static bool GetKey(string name) { return keysDown.Contains(Key(name)); }
         public static bool GetKeyDown(string name) { return keysDown.Contains(Key(name)); }
-        public static bool GetKeyUp(string name) { return keysUp.Contains(Key(name)); }
         public static bool GetKey(KeyCode key) { return GetKey(key.ToString()); }
         public static bool GetKeyDown(KeyCode key) { return GetKeyDown(key.ToString()); }
-        public static bool GetKeyUp(KeyCode key) { return GetKeyUp(key.ToString()); }
 
         internal static void HostDown(float x, float y)
         {
@@ -74,7 +72,7 @@ namespace UnityEngine
             phase = TouchPhase.Ended;
         }
 
-        // A pressed key is down (GetKeyDown, GetKey) for the next frame and up (GetKeyUp) the frame after.
+        // A pressed key is down (GetKeyDown, GetKey) for the next frame.
         internal static void HostKey(string name) { keysDown.Add(Key(name)); }
 
         internal static void EndFrame()
@@ -85,8 +83,6 @@ namespace UnityEngine
             delta = Vector2.zero;
             if (phase == TouchPhase.Began || phase == TouchPhase.Moved) phase = TouchPhase.Stationary;
             if (upPending) { upPending = false; HostUp(); }
-            keysUp.Clear();
-            keysUp.UnionWith(keysDown);
             keysDown.Clear();
         }
     }

@@ -22,16 +22,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in Engine.coroutines)
-                if (co.owner == this && co.root == routine) co.done = true;
-        }
-
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
-
         public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
@@ -42,38 +32,22 @@ namespace UnityEngine
         public void CancelInvoke() { Engine.CancelInvokes(this, null); }
 
         public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.invokes.Exists(i => ReferenceEquals(i.owner, this) && i.method == methodName);
-        }
     }
 
     public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     // A running coroutine: a stack of nested IEnumerators and what the top one waits for.
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
-        internal float resumeAt;
         internal int yieldFrame;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            root = routine;
             stack.Push(routine);
         }
     }

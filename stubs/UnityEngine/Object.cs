@@ -52,16 +52,6 @@ namespace UnityEngine
             return (T)Engine.Instantiate(original, null, false, position, rotation);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Engine.Instantiate(original, parent, false, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object
-        {
-            return (T)Engine.Instantiate(original, parent, worldPositionStays, null, null);
-        }
-
         public static Object FindObjectOfType(Type type)
         {
             foreach (var c in Engine.LiveComponents())
@@ -78,8 +68,6 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(c) && c.go.activeInHierarchy) found.Add(c);
             return found.ToArray();
         }
-
-        public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
 
         // Fresh id for a copy made by Instantiate of a plain asset.
         internal Object CloneAsset()
@@ -103,40 +91,15 @@ namespace UnityEngine
         public override string name { get { return go == null ? base.name : go.name; } set { if (go == null) base.name = value; else go.name = value; } }
 
         public bool CompareTag(string tag) { return go.CompareTag(tag); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return go.GetComponents(type); }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return go.GetComponentInChildren(type, includeInactive); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public Component GetComponentInParent(Type type) { return go.GetComponentInParent(type); }
-        public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
     }
 
     public class Behaviour : Component
     {
         internal bool isEnabled = true;
 
-        public bool enabled
-        {
-            get { return isEnabled; }
-            set
-            {
-                if (isEnabled == value) return;
-                isEnabled = value;
-                if (go != null) Engine.Refresh(this);
-            }
-        }
-
         public bool isActiveAndEnabled { get { return isEnabled && go != null && go.activeInHierarchy; } }
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)Activator.CreateInstance(typeof(T), true);
-        }
-    }
+    public class ScriptableObject : Object { }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's engine (UnityEngine): Camera (orthographic projection, no drawing), placeholder
-// art (Texture2D with pixels, Sprite, Font), renderers, and audio, animators and particles that record
+// art (Texture2D with pixels, Sprite, Font), renderers, particles, and audio and animators that record
 // what they were asked to play in EngineHost.Played.
 using System;
 
@@ -66,11 +66,6 @@ namespace UnityEngine
             x = Math.Max(0, Math.Min(width - 1, x));
             y = Math.Max(0, Math.Min(height - 1, y));
             return pixels[y * width + x];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
         }
 
         public void SetPixels(Color[] colors)
@@ -143,15 +138,10 @@ namespace UnityEngine
         }
     }
 
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-    }
+    public class Font : Object { }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public int sortingOrder;
         public string sortingLayerName = "Default";
     }
@@ -160,19 +150,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
-
-        // World bounds of the sprite at the object's position and scale.
-        public Bounds bounds
-        {
-            get
-            {
-                if (sprite == null) return new Bounds(transform.position, Vector3.zero);
-                Bounds b = sprite.bounds;
-                Vector3 scale = transform.lossyScale;
-                return new Bounds(transform.TransformPoint(b.center), Vector3.Scale(b.size, new Vector3(Math.Abs(scale.x), Math.Abs(scale.y), Math.Abs(scale.z))));
-            }
-        }
     }
 
     public class ParticleSystemRenderer : Renderer { }
@@ -182,15 +159,6 @@ namespace UnityEngine
     {
         public Color startColor = Color.white;
         public float startSpeed = 5f;
-        public bool isPlaying { get; private set; }
-
-        public void Play()
-        {
-            isPlaying = true;
-            EngineHost.Played.Add("particles: " + name);
-        }
-
-        public void Stop() { isPlaying = false; }
         public void Clear() { }
     }
 
@@ -199,18 +167,11 @@ namespace UnityEngine
         void Record(string what) { EngineHost.Played.Add("anim: " + name + " " + what); }
 
         public void Play(string stateName) { Record(stateName); }
-        public void SetTrigger(string name) { Record(name); }
-        public void SetBool(string name, bool value) { Record(name + "=" + value); }
     }
 
     public class AudioClip : Object
     {
         public AudioClip(string name) { this.name = name; }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip(name);
-        }
     }
 
     public class AudioSource : Behaviour

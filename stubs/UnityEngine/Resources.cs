@@ -11,18 +11,14 @@ namespace UnityEngine
     {
         readonly byte[] data;
 
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
 
         public string text { get { return Encoding.UTF8.GetString(data); } }
-        public byte[] bytes { get { return (byte[])data.Clone(); } }
     }
 
     public static class Resources
     {
         internal static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
-
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 

@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
 
-        public void SetParent(Transform newParent) { SetParent(newParent, true); }
-
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             if (ReferenceEquals(newParent, parentT)) return;
@@ -58,17 +56,12 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return lrot.eulerAngles; } set { lrot = Quaternion.Euler(value); } }
 
         // World scale, ignoring rotation between the levels.
         internal Vector3 lossyScale
         {
             get { return parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale); }
         }
-
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -109,21 +102,6 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
 
         public Transform GetChild(int index) { return children[index]; }
-
-        // Direct children by name; "a/b" walks down the path.
-        public Transform Find(string path)
-        {
-            Transform t = this;
-            foreach (var part in path.Split('/'))
-            {
-                Transform next = null;
-                foreach (var c in t.children)
-                    if (c.go.name == part) { next = c; break; }
-                if (next == null) return null;
-                t = next;
-            }
-            return t;
-        }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 

@@ -15,12 +15,9 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         float fill = 1f;
 
         public Sprite sprite;
-        public Type type;
 
         public float fillAmount { get { return fill; } set { fill = Mathf.Clamp01(value); } }
     }
