@@ -32,7 +32,8 @@ public static class Program
                 case "--seed": EngineHost.Seed(int.Parse(v, Inv)); i++; break;
                 case "--fb-examples": fbExamples = true; break;
                 default:
-                    Console.Error.WriteLine("unknown option " + a + "\nusage: example [--data DIR] [--server HOST:PORT] [--facebook FILE] [--settings-url URL] [--bot] [--realtime] [--seed N] [--fb-examples]");
+                    Console.Error.WriteLine("unknown option " + a + "\nusage: example [--data DIR] [--server HOST:PORT]"
+                        + " [--facebook FILE] [--settings-url URL] [--bot] [--realtime] [--seed N] [--fb-examples]");
                     return 2;
             }
         }
@@ -49,7 +50,12 @@ public static class Program
         EngineHost.RunInitializeMethods(false);
 
         var lines = new System.Collections.Concurrent.BlockingCollection<string>();
-        new System.Threading.Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+        new System.Threading.Thread(() =>
+        {
+            string l;
+            while ((l = Console.ReadLine()) != null) lines.Add(l);
+            lines.CompleteAdding();
+        }) { IsBackground = true }.Start();
         string line;
         while (!EngineHost.QuitRequested)
         {
@@ -88,7 +94,9 @@ public static class Program
             case "move": EngineHost.TouchMove(F(p[0]), F(p[1])); break;
             case "release": EngineHost.TouchUp(); break;
             case "key": EngineHost.PressKey(rest); break;
-            case "gui": EngineHost.ClickGui(rest.Trim('"')); break;
+            case "gui":
+                if (!EngineHost.ClickGui(rest.Trim('"'))) Console.WriteLine("error: no GUI button " + rest.Trim('"'));
+                break;
             case "focus": EngineHost.Broadcast("OnApplicationFocus", bool.Parse(rest)); break;
             case "pause": EngineHost.Broadcast("OnApplicationPause", bool.Parse(rest)); break;
             case "press": Press(p); break;
@@ -103,8 +111,9 @@ public static class Program
 
     // What a button's On Click does: "press Type.Method [args]", "Type[i].Method" for the i-th
     // active one, "Type@object.Method" for the one on the object of that name (e.g.
-    // DialogController@infoDialog.Hide, a dialog's Close button). A button may target a manager on an inactive object (e.g. the connection manager
-    // after it connected), so such a one is taken when no active one exists (never hidden UI).
+    // DialogController@infoDialog.Hide, a dialog's Close button). A button may target a manager on an
+    // inactive object (e.g. the connection manager after it connected), so such a one is taken when no
+    // active one exists (never hidden UI).
     static void Press(string[] p)
     {
         int dot = p[0].LastIndexOf('.');
@@ -117,13 +126,23 @@ public static class Program
         if (t == null) { Console.WriteLine("error: no type " + tn); return; }
         var all = UnityEngine.Object.FindObjectsOfType(t).Cast<Component>().Where(c => on == null || c.name == on).ToList();
         if (all.Count == 0)
-            all = EngineHost.AllObjects.Where(Scene.Pressable).SelectMany(o => o.GetComponents<Component>()).Where(c => t.IsInstanceOfType(c) && (on == null || c.name == on)).ToList();
-        if (all.Count <= index) { Console.WriteLine("error: no " + (all.Count == 0 ? "active " : "such ") + tn + (on == null ? "" : "@" + on)); return; }
+            all = EngineHost.AllObjects.Where(Scene.Pressable).SelectMany(o => o.GetComponents<Component>())
+                .Where(c => t.IsInstanceOfType(c) && (on == null || c.name == on)).ToList();
+        if (all.Count <= index)
+        {
+            Console.WriteLine("error: no " + (all.Count == 0 ? "active " : "such ") + tn + (on == null ? "" : "@" + on));
+            return;
+        }
         Component target = all[index];
         string[] args = p.Skip(1).ToArray();
         MethodInfo m = t.GetMethods(BindingFlags.Public | BindingFlags.Instance)
-            .FirstOrDefault(x => x.Name == mn && args.Length <= x.GetParameters().Length && x.GetParameters().Skip(args.Length).All(q => q.IsOptional));
-        if (m == null) { Console.WriteLine("error: no public method " + tn + "." + mn + " taking " + args.Length + " argument(s)"); return; }
+            .FirstOrDefault(x => x.Name == mn && args.Length <= x.GetParameters().Length
+                && x.GetParameters().Skip(args.Length).All(q => q.IsOptional));
+        if (m == null)
+        {
+            Console.WriteLine("error: no public method " + tn + "." + mn + " taking " + args.Length + " argument(s)");
+            return;
+        }
         var ps = m.GetParameters();
         var values = new object[ps.Length];
         for (int i = 0; i < ps.Length; i++)
@@ -155,7 +174,8 @@ public static class Program
 
     static string ColorName(Color c)
     {
-        foreach (var (n, k) in new[] { ("gray", Color.gray), ("green", Color.green), ("yellow", Color.yellow), ("red", Color.red), ("black", Color.black) })
+        foreach (var (n, k) in new[] { ("gray", Color.gray), ("green", Color.green), ("yellow", Color.yellow),
+                                       ("red", Color.red), ("black", Color.black) })
             if (Mathf.Abs(c.r - k.r) + Mathf.Abs(c.g - k.g) + Mathf.Abs(c.b - k.b) < 0.02f) return n;
         return "#" + ((int)(c.r * 255)).ToString("X2") + ((int)(c.g * 255)).ToString("X2") + ((int)(c.b * 255)).ToString("X2");
     }
@@ -170,13 +190,15 @@ public static class Program
         var open = new List<string>();
         if (UIController.uic != null)
             foreach (var f in typeof(UIController).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-                if (typeof(DialogController).IsAssignableFrom(f.FieldType) && f.GetValue(UIController.uic) is DialogController d && d != null && d.gameObject.activeInHierarchy)
+                if (typeof(DialogController).IsAssignableFrom(f.FieldType) && f.GetValue(UIController.uic) is DialogController d
+                    && d != null && d.gameObject.activeInHierarchy)
                     open.Add(f.Name);
         foreach (var n in Scene.Panels)
             if (n != null && n.activeInHierarchy) open.Add(n.name);
         sb.Append("dialogs: ").Append(open.Count == 0 ? "-" : string.Join(", ", open)).Append('\n');
 
-        var buttons = active.Select(o => o.GetComponent<Button>()).Where(b => b != null).Select(b => b.name + (b.interactable ? "" : " (disabled)")).ToList();
+        var buttons = active.Select(o => o.GetComponent<Button>()).Where(b => b != null)
+            .Select(b => b.name + (b.interactable ? "" : " (disabled)")).ToList();
         if (buttons.Count > 0) sb.Append("buttons: ").Append(string.Join(", ", buttons)).Append('\n');
         var colors = new List<(GameObject, Color)>();
         foreach (var go in active)
@@ -188,12 +210,14 @@ public static class Program
             if (input != null) sb.Append("input ").Append(ObjPath(go.transform)).Append(": ").Append(input.text).Append('\n');
             var img = go.GetComponent<Image>();
             if (img != null && (img.fillAmount != 1f || Scene.Bars.Contains(img)))
-                sb.Append("fill ").Append(ObjPath(go.transform)).Append(": ").Append((img.fillAmount == 0f ? 0f : img.fillAmount).ToString("0.##", Inv)).Append('\n');
+                sb.Append("fill ").Append(ObjPath(go.transform)).Append(": ")
+                  .Append((img.fillAmount == 0f ? 0f : img.fillAmount).ToString("0.##", Inv)).Append('\n');
             if (img != null && !img.color.Equals(Color.white)) colors.Add((go, img.color));
         }
         // coloured images (state lamps, level lights), one line per parent
         foreach (var g in colors.GroupBy(x => x.Item1.transform.parent))
-            sb.Append("colors ").Append(g.Key == null ? "-" : ObjPath(g.Key)).Append(": ").Append(string.Join(" ", g.Select(x => ColorName(x.Item2)))).Append('\n');
+            sb.Append("colors ").Append(g.Key == null ? "-" : ObjPath(g.Key)).Append(": ")
+              .Append(string.Join(" ", g.Select(x => ColorName(x.Item2)))).Append('\n');
 
         if (ScoreView.sv != null && ScoreView.sv.gameObject.activeInHierarchy)
             sb.AppendFormat("hud: gems {0} | coins {1} | score {2} | time {3}\n", ScoreView.sv.gemsItemPane.NewText,
@@ -204,7 +228,9 @@ public static class Program
         {
             var gs = c.GetGameStats();
             sb.AppendFormat(Inv, "profile: level {0} | progress {1:0.##} | highscore {2} | runs {3} | gems {4} | coins {5}\n",
-                gs.Level, gs.CurrentProgress, gs.Highscore, gs.RunCount, IAPController.iapc != null ? IAPController.iapc.GetGems() : 0, IAPController.iapc != null ? IAPController.iapc.GetCoins() : 0);
+                gs.Level, gs.CurrentProgress, gs.Highscore, gs.RunCount,
+                IAPController.iapc != null ? IAPController.iapc.GetGems() : 0,
+                IAPController.iapc != null ? IAPController.iapc.GetCoins() : 0);
             sb.AppendFormat(Inv, "race: {0} | distance {1:0.##} of {2:0.##} | score {3} | moving {4}",
                 c.currentState, c.GetDistance(), c.totalDistance, c.GetScore(), c.IsMoving);
             var cu = c.collectibleUIController;
@@ -217,14 +243,17 @@ public static class Program
                 var cam = Camera.main;
                 sb.Append(pc.photonView.isMine ? "runner: " : "other: ").Append(pc.playerData != null ? pc.playerData.nickname : "?")
                   .Append(" | world ").Append(V(pos));
-                if (cam != null) sb.Append(" | screen ").Append(V(cam.WorldToScreenPoint(pos))).Append(" | camera ").Append(V(cam.transform.position));
+                if (cam != null)
+                    sb.Append(" | screen ").Append(V(cam.WorldToScreenPoint(pos))).Append(" | camera ").Append(V(cam.transform.position));
                 sb.Append(" | marker ").Append(pc.GetProgress().ToString("0.##", Inv));
-                sb.Append(pc.IsGameOver() ? " | dead" : "").Append(pc.deadImage.activeSelf ? " | death mark" : "").Append(pc.isMoving ? " | moving" : "").Append(pc.autopilot.isOn ? " | autopilot" : "").Append('\n');
+                sb.Append(pc.IsGameOver() ? " | dead" : "").Append(pc.deadImage.activeSelf ? " | death mark" : "")
+                  .Append(pc.isMoving ? " | moving" : "").Append(pc.autopilot.isOn ? " | autopilot" : "").Append('\n');
             }
         }
 
         foreach (Facebook.Unity.Example.MenuBase mb in UnityEngine.Object.FindObjectsOfType(typeof(Facebook.Unity.Example.MenuBase)))
-            sb.Append("fb menu ").Append(mb.GetType().Name).Append(": status ").Append(mb.Status ?? "-").Append(" | response ").Append(mb.LastResponse ?? "-").Append('\n');
+            sb.Append("fb menu ").Append(mb.GetType().Name).Append(": status ").Append(mb.Status ?? "-")
+              .Append(" | response ").Append(mb.LastResponse ?? "-").Append('\n');
 
         sb.Append("photon: ").Append(PhotonNetwork.connectionState);
         if (PhotonNetwork.offlineMode) sb.Append(" | offline");
@@ -232,7 +261,8 @@ public static class Program
         if (PhotonNetwork.inRoom && PhotonNetwork.room != null)
         {
             sb.Append(" | room ").Append(PhotonNetwork.room.name).Append(" (").Append(PhotonNetwork.room.playerCount).Append("): ");
-            sb.Append(string.Join(", ", PhotonNetwork.playerList.Select(pl => pl.name + (pl.isMasterClient ? " (master)" : "") + (pl.Equals(PhotonNetwork.player) ? " (me)" : ""))));
+            sb.Append(string.Join(", ", PhotonNetwork.playerList.Select(
+                pl => pl.name + (pl.isMasterClient ? " (master)" : "") + (pl.Equals(PhotonNetwork.player) ? " (me)" : ""))));
         }
         sb.Append('\n');
         foreach (var s in EngineHost.Played) sb.Append("played ").Append(s).Append('\n');

@@ -55,6 +55,9 @@ public static class Scene
 
         BuildUi();
 
+        // DataHolder before the game controller: the GameStats that Controller makes hands it the level.
+        Add<DataHolder>("DataHolder", null, "DATA_HOLDER");
+
         // The game controller and what lives on its object.
         var gc = Make("GameController", null, "GameController");
         Add<Cache>(gc);
@@ -76,8 +79,6 @@ public static class Scene
         c.gemCollectedAnim = Add<Animator>("GemCollectedAnim");
         c.dcpc = Add<DCProgressController>("DCProgress");
         c.dcpc.transform.position = new Vector3(0f, 8f, -1f);
-
-        Add<DataHolder>("DataHolder", null, "DATA_HOLDER");
 
         var iap = Add<IAPController>("IAPController");
         iap.analytics = analytics;
@@ -210,7 +211,7 @@ public static class Scene
 
         Set(Dialog<PlayWithFriendsConnect>(uic, "playWithFriendsConnecting"), "mainMenu", menu);
         Dialog<ReplayWithFriendsConnect>(uic, "replayWithFriendsConnecting");
-        Dialog<DialogController>(uic, "exitFromTrainingGame");
+        FillUi(Add<ExitDialogTextSetter>(Dialog<DialogController>(uic, "exitFromTrainingGame").gameObject));
 
         // Results: four rows, stats, the next level's preview camera and the level progress.
         finished = Dialog<RunFinishedDialogController>(uic, "gameFinished", false);

@@ -76,7 +76,8 @@ public static class SceneUtil
             {
                 if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(NonSerializedAttribute), true)) continue;
                 var ft = f.FieldType;
-                if (ft != typeof(Text) && ft != typeof(Image) && ft != typeof(Button) && ft != typeof(InputField) && ft != typeof(GameObject)) continue;
+                if (ft != typeof(Text) && ft != typeof(Image) && ft != typeof(Button) && ft != typeof(InputField)
+                    && ft != typeof(GameObject)) continue;
                 var cur = f.GetValue(c) as UnityEngine.Object;
                 if (cur != null) continue;
                 var go = Make(f.Name, c.gameObject);

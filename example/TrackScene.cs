@@ -1,21 +1,8 @@
-// The game world of the scene (the part of the scene file that holds the track): camera, tile and
-// collectible originals that Cache clones, the finish, the runner prefab, backgrounds.
-//
-// Geometry: sprites at 100 pixels per unit. A line (PATH) is 5.76 x 5.12 units (LineTileProp's
-// 5.12 is the tile height, tiles stack by that height from their bottom edge at the tile's origin).
-// The camera is orthographic, size 5.12, centred at y 5.12: it sees y 0 .. 10.24 (two tiles) and
-// x -2.88 .. 2.88 at 1080x1920, i.e. 187.5 screen pixels a unit. Its bottom edge at y 0 is where
-// GameTiles recycles tiles, BackgroundItemControl respawns items and GameBGElement restarts layers
-// "just above the screen" (2 * size). The runner starts at (0, 1.85): screen (540, 347).
-// The line is an opaque band 0.64 wide down the middle (transparent elsewhere); TILE_0 (the start)
-// widens it to 2.8 over its lowest 3.2 units, where up to four racers are placed side by side.
-// TILE_1 is the finish (Game puts it last).
-//
-// Wiring with Scene.cs: Build sets no Controller field (Controller is made later by Scene.Build).
-// Scene.cs wires: Controller.playView = PlayView, Controller.toBeCached = ToBeCached,
-// MainMenuDialogController.backgroundElements = MenuBackground. TrackScene itself registers the
-// "Player" prefab (Runner) with EngineHost.RegisterResource, and makes the CameraShaker (on the
-// camera), DummyPlayers and the RELAY_POINT original (the bot's cache entry).
+// The game world of the scene: camera, tile and collectible originals that Cache clones, the
+// finish, the runner prefab and backgrounds (Scene.cs wires them to Controller and the menu).
+// Geometry: 100 px a unit; a tile is 5.12 high; the line is an opaque band 0.64 wide at x 0;
+// the orthographic camera, size 5.12, is centred at y 5.12 (sees y 0 .. 10.24). The runner starts
+// at screen (540, 347). TILE_0 is the start, TILE_1 the finish.
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneUtil;

@@ -41,6 +41,10 @@ public class AdvanceCollectiblesSetter :  CollectiblesSetter {
                 if(collectible!=null){
                     tp.EnableCollectible(collectible);
                     generateCommonCollectible = false;
+                }else if(!AreOnlyPowerUpsEnabled && charController.GenerateChar(distance)){
+                    // Today's next letter of the daily challenge.
+                    tp.EnableChar(charController.GetWord()[charController.nextChar]);
+                    generateCommonCollectible = false;
                 }
             }
         }

@@ -17,6 +17,12 @@ public class CharsConroller {
 	/// Stands for "never": far enough back for no streak, and days can still be taken off it.
 	/// </summary>
 	private static readonly DateTime NEVER = new DateTime(2000, 1, 1);
+	/// <summary>
+	/// A letter goes on the track each time the race passes a multiple of this distance.
+	/// </summary>
+	private const float CHAR_DISTANCE = 40f;
+
+	private float lastPosition = 0;
 
 	/// <summary>
 	/// When the current challenge started; a date before today means it is yesterday's (or older).
@@ -47,7 +53,18 @@ public class CharsConroller {
 	/// Called for each new race, so a race started on a new day plays the new day's challenge.
 	/// </summary>
 	public void NewGame() {
+		lastPosition = 0;
 		CheckDay();
+	}
+
+	/// <summary>
+	/// True when the distance first passes a checkpoint (40, 80, 120...) since the previous call
+	/// and today's word still has a letter to collect.
+	/// </summary>
+	public bool GenerateChar(float distance) {
+		bool passed = (int)(lastPosition / CHAR_DISTANCE) < (int)(distance / CHAR_DISTANCE);
+		lastPosition = distance;
+		return passed && !IsDailyChallengeCompletedForToday() && nextChar < GetWord().Length;
 	}
 
 	/// <summary>
@@ -70,17 +87,19 @@ public class CharsConroller {
 	}
 
 	/// <summary>
-	/// The next letter of today's word is collected; the last one completes today's challenge.
-	/// Nothing changes once today's challenge is completed. Saving is left to the caller.
+	/// The next letter of today's word is collected; the last one completes today's challenge and
+	/// returns true. Nothing changes once today's challenge is completed. Saving is left to the caller.
 	/// </summary>
-	public void CharCollected() {
+	public bool CharCollected() {
 		if (IsDailyChallengeCompletedForToday()) {
-			return;
+			return false;
 		}
 		nextChar++;
 		if (GetWord().Length <= nextChar) {
 			challengeEndedTime = DateTime.Now;
+			return true;
 		}
+		return false;
 	}
 
 	public bool IsDailyChallengeCompletedForToday() {

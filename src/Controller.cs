@@ -600,11 +600,9 @@ public class Controller : MonoBehaviour
 
 	public void DCCharCollected(char c)
 	{
-		collectiblesSetter.charController.CharCollected();
-
-		if (!collectiblesSetter.charController.IsDailyChallengeCompletedForToday())
+		ac.PlayCharCollected();
+		if (collectiblesSetter.charController.CharCollected())
 		{
-			ac.PlayCharCollected();
 			DailyChallengeCompleted();
 		}
 		dcpc.ShowProgress();

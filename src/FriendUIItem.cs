@@ -75,9 +75,10 @@ public class FriendUIItem : MonoBehaviour
 
     public void Update ()
     {
-        // The countdown runs only while Invited; reaching zero re-enables the invite button.
+        // The wait before a new invitation runs in every status (a friend may join and leave in
+        // it); reaching zero while Invited re-enables the invite button.
+        inviteAfter -= Time.deltaTime;
         if (status == InviteStatus.Invited) {
-            inviteAfter -= Time.deltaTime;
             if (0 >= inviteAfter) {
                 UpdateStatusUI (InviteStatus.NotInvited);
             }

@@ -40,6 +40,7 @@ public class SinglePlayerManager : Photon.PunBehaviour {
 	public void Update () {
 		if (Input.GetKeyDown (KeyCode.Escape) && !playerController.IsGameOver() &&
 			!Controller.c.IsDialogVisible) {
+			UIController.uic.ShowExitFromTrainingGameDialog ();
 		}
 
 		// Example: from 3.0, after 0.4 s the counter is 2.6 and the display shows Ceil(2.6) = 3.

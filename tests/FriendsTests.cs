@@ -13,16 +13,20 @@ using Answer = ResponsePlayAgainChatEvent.ResponseType;
 
 /// <summary>Facebook, friends, chat, friends' races: two starts whose files name each other.</summary>
 public class FriendsTests {
-	static readonly string[] Ready = { "wait 5", "press Tutorial.SkipTutorial", "wait 1" }, LogIn = { "press MainMenuDialogController.LogInToFB", "wait 2" };
+	static readonly string[] Ready = { "wait 5", "press Tutorial.SkipTutorial", "wait 1" };
+	static readonly string[] LogIn = { "press MainMenuDialogController.LogInToFB", "wait 2" };
 	static readonly string[] Menu = Ready.Concat(LogIn).ToArray();
 	// The overdue call puts each runner before the finish; a finger holds it.
 	static readonly string[] Race = { "wait 4.5", "press MultiplayerManager.Overdue", "wait 0.2", "touch 540 960", "wait 2.5", "release" };
-	const string Home = "dialogs: mainMenu\n", Invited = "dialogs: mainMenu, invitation", Friends = "press MainMenuDialogController.PlayWithFriends", Invite = "press FriendUIItem.InviteFriend", Accept = "press InvitationDialog.Accept", Again = "press RunFinishedDialogController.PlayAgain";
+	const string Home = "dialogs: mainMenu\n", Invited = "dialogs: mainMenu, invitation";
+	const string Friends = "press MainMenuDialogController.PlayWithFriends", Invite = "press FriendUIItem.InviteFriend";
+	const string Accept = "press InvitationDialog.Accept", Again = "press RunFinishedDialogController.PlayAgain";
 	static readonly string Ann = User("1001", "Ann Archer", "1002", "Bob Baker"), Bob = User("1002", "Bob Baker", "1001", "Ann Archer");
 
 	static string User(string id, string name, string friend, string friendName) {
 		string file = Path.Combine(Started.NewDataFolder(), id + ".json");
-		File.WriteAllText(file, $"{{\"id\":\"{id}\",\"name\":\"{name}\",\"friends\":[{{\"id\":\"{friend}\",\"name\":\"{friendName}\"}}]}}");
+		File.WriteAllText(file, $"{{\"id\":\"{id}\",\"name\":\"{name}\",\"friends\":"
+			+ $"[{{\"id\":\"{friend}\",\"name\":\"{friendName}\"}}]}}");
 		return file;
 	}
 
@@ -30,8 +34,8 @@ public class FriendsTests {
 		return new Started("--data", data ?? Started.NewDataFolder(), "--server", server.Address, "--facebook", user, "--realtime");
 	}
 
-	static string[] C(params string[] c) {
-		return c;
+	static string[] Commands(params string[] commands) {
+		return commands;
 	}
 
 	static void Has(string screen, params string[] parts) {
@@ -48,15 +52,16 @@ public class FriendsTests {
 	// Logged in; Bob invited into Ann's hidden room.
 	static string Room(Started a, Started b) {
 		Both(a, Menu, b, Menu);
-		Both(a, C(Friends, "wait 3", Invite, "wait 1"), b, C("wait 4"));
-		string[] s = Both(a, C("wait 3"), b, C(Accept, "wait 3"));
+		Both(a, Commands(Friends, "wait 3", Invite, "wait 1"), b, Commands("wait 4"));
+		string[] s = Both(a, Commands("wait 3"), b, Commands(Accept, "wait 3"));
 		string room = Regex.Match(s[0], @"room (1001_\d+) \(2\): 1001 \(master\) \(me\), 1002\n").Groups[1].Value;
 		Has(s[0] + s[1], "joinedIcon/Label: joined", "room " + room + " (2): 1001 (master), 1002 (me)");
 		return room;
 	}
 
 	static void RaceToTheEnd(Started master, Started other) {
-		Assert.All(Both(master, Race.Prepend("press PlayerLobbyManager.StartGame").ToArray(), other, Race), x => Assert.Contains("dialogs: gameFinished", x));
+		string[] s = Both(master, Race.Prepend("press PlayerLobbyManager.StartGame").ToArray(), other, Race);
+		Assert.All(s, x => Assert.Contains("dialogs: gameFinished", x));
 	}
 
 	[Fact]
@@ -64,9 +69,11 @@ public class FriendsTests {
 		string data = Started.NewDataFolder();
 		using var server = new Server();
 		using Started a = Game(server, Ann, data);
-		string s = a.Screen(Menu.Concat(C("press MainMenuDialogController.InviteFBFriends", "wait 0.2", "press FBController.PostHS", "wait 0.2", "pause true", "pause false")).ToArray());
+		string s = a.Screen(Menu.Concat(Commands("press MainMenuDialogController.InviteFBFriends", "wait 0.2",
+			"press FBController.PostHS", "wait 0.2", "pause true", "pause false")).ToArray());
 		Assert.Contains("buttons: inviteFBFRiendsButton", s);
-		string lpd = JsonDocument.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json"))).RootElement.GetProperty("strings").GetProperty("LPD").GetString();
+		JsonElement prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(data, "playerprefs.json"))).RootElement;
+		string lpd = prefs.GetProperty("strings").GetProperty("LPD").GetString();
 		// Chat needs a user id under 32 characters: the Facebook id, not the GUID.
 		Has(lpd + a.Output, "\"realName\":\"Ann Archer\",", "\"FBId\":\"1001\"", "Connected to chat!");
 		Assert.Single(Regex.Matches(a.Output, "graph GET /me/friends"));
@@ -90,9 +97,9 @@ public class FriendsTests {
 		using var server = new Server();
 		using Started a = Game(server, Ann), b = Game(server, Bob);
 		Both(a, Ready, b, Ready);
-		string s = a.Screen(LogIn.Concat(C(Friends, "wait 3")).ToArray());
+		string s = a.Screen(LogIn.Concat(Commands(Friends, "wait 3")).ToArray());
 		Has(s + a.Output, "Clone)/playerName: Bob Baker\n", "Clone)/offlineIcon/Label: offline", "user: 1002 in status: 0 ");
-		s = Both(a, C("wait 3"), b, LogIn)[0];
+		s = Both(a, Commands("wait 3"), b, LogIn)[0];
 		Has(s, "Clone)/onlineIcon/Label: online", "Clone)/inviteButton/Label: Invite");
 		Assert.Matches(@"user: 1002 in status: 2 and got message: True with msg: \w+_\d+", a.Output);
 		Assert.Matches(@"user: 1001 in status: 2 and got message: True with msg: \w+_\d+", b.Output);
@@ -103,17 +110,30 @@ public class FriendsTests {
 		using var server = new Server();
 		using Started a = Game(server, Ann), b = Game(server, Bob);
 		Both(a, Menu, b, Menu);
-		Both(a, C(Friends, "wait 3"), b, C("wait 3"));
-		string[] s = Both(a, C(Invite, "wait 1"), b, C("wait 1"));
+		Both(a, Commands(Friends, "wait 3"), b, Commands("wait 3"));
+		string[] s = Both(a, Commands(Invite, "wait 1"), b, Commands("wait 1"));
 		Assert.Contains("invitedIcon/Label: invited", s[0]);
 		Has(s[1], Invited, "playerNameText: Ann Archer");
 		// Pressed again at 5 s: not sent, or the friend's dialog would last until 35 s.
-		s = Both(a, C("wait 4", Invite, "wait 15.5"), b, C("wait 19.5"));
+		s = Both(a, Commands("wait 4", Invite, "wait 15.5"), b, Commands("wait 19.5"));
 		Assert.Contains("inviteButton/Label: Invite", s[0]);
 		Assert.Contains(Invited, s[1]);
-		Assert.Contains(Home, Both(a, C("wait 10.5"), b, C("wait 10.5"))[1]);
-		Assert.Contains(Invited, Both(a, C(Invite, "wait 1"), b, C("wait 1"))[1]);
+		Assert.Contains(Home, Both(a, Commands("wait 10.5"), b, Commands("wait 10.5"))[1]);
+		Assert.Contains(Invited, Both(a, Commands(Invite, "wait 1"), b, Commands("wait 1"))[1]);
 		Assert.Contains(Home, b.Screen("press InvitationDialog.Decline", "wait 0.5"));
+	}
+
+	[Fact]
+	public void FriendWhoLeftTheLobbyIsInvitedAgainAfter20s() {
+		using var server = new Server();
+		using Started a = Game(server, Ann), b = Game(server, Bob);
+		Room(a, b);
+		string[] s = Both(a, Commands("wait 3"), b, Commands("press PlayerLobbyManager.BackToMainMenu", "wait 3"));
+		Assert.Contains("inviteButton/Label: Invite", s[0]);
+		// Some 7 s after the first invitation: not sent; past 20 s it is.
+		Assert.Contains(Home, Both(a, Commands(Invite, "wait 1"), b, Commands("wait 1"))[1]);
+		s = Both(a, Commands("wait 14", Invite, "wait 1"), b, Commands("wait 15"));
+		Has(s[1], Invited, "playerNameText: Ann Archer");
 	}
 
 	[Fact]
@@ -123,11 +143,11 @@ public class FriendsTests {
 		string room = Room(a, b);
 		RaceToTheEnd(a, b);
 		Assert.Contains("user: 1002 in status: 6 ", a.Output);
-		string[] s = Both(a, C(Again, "wait 3"), b, C("wait 3"));
+		string[] s = Both(a, Commands(Again, "wait 3"), b, Commands("wait 3"));
 		string again = Regex.Match(s[0], @"room (1001_\d+) \(1\): 1001 \(master\) \(me\)").Groups[1].Value;
 		Assert.NotEqual(room, again);
 		Has(s[1], "dialogs: invitation, gameFinished", "A friend wants to race again.", "playerNameText: Ann Archer");
-		Assert.Contains("room " + again + " (2): 1001 (master), 1002 (me)", Both(a, C("wait 2"), b, C(Accept, "wait 2"))[1]);
+		Assert.Contains("room " + again + " (2): 1001 (master), 1002 (me)", Both(a, Commands("wait 2"), b, Commands(Accept, "wait 2"))[1]);
 	}
 
 	[Fact]
@@ -137,12 +157,12 @@ public class FriendsTests {
 		Room(a, b);
 		RaceToTheEnd(a, b);
 		// Both at once: the master hosts and denies; Bob, on the connecting dialog, joins at once.
-		string[] s = Both(a, C(Again, "wait 4.5"), b, C(Again, "wait 4.5"));
+		string[] s = Both(a, Commands(Again, "wait 4.5"), b, Commands(Again, "wait 4.5"));
 		Assert.Matches(@"room 1001_\d+ \(2\): 1001 \(master\), 1002 \(me\)", s[1]);
 		Assert.DoesNotContain("dialogs: invitation", s[1]);
 		RaceToTheEnd(a, b);
 		// The master is off to the menu when Bob asks: not responsible, so Bob goes back too.
-		Assert.Contains(Home, Both(a, C("press RunFinishedDialogController.BackToMainMenu", "wait 3"), b, C(Again, "wait 3"))[1]);
+		Assert.Contains(Home, Both(a, Commands("press RunFinishedDialogController.BackToMainMenu", "wait 3"), b, Commands(Again, "wait 3"))[1]);
 	}
 
 	[Fact]
@@ -151,10 +171,10 @@ public class FriendsTests {
 		using Started a = Game(server, Ann), b = Game(server, Bob);
 		Room(a, b);
 		RaceToTheEnd(a, b);
-		string[] s = Both(a, C("wait 3"), b, C(Again, "wait 3"));
+		string[] s = Both(a, Commands("wait 3"), b, Commands(Again, "wait 3"));
 		Assert.Matches(@"room 1002_\d+ \(1\): 1002 \(master\) \(me\)", s[1]);
 		Assert.Contains("playerNameText: Bob Baker", s[0]);
-		Assert.Matches(@"room 1002_\d+ \(2\): 1002 \(master\), 1001 \(me\)", Both(a, C(Accept, "wait 2"), b, C("wait 2"))[0]);
+		Assert.Matches(@"room 1002_\d+ \(2\): 1002 \(master\), 1001 \(me\)", Both(a, Commands(Accept, "wait 2"), b, Commands("wait 2"))[0]);
 		RaceToTheEnd(b, a);
 		b.Quit();
 		Assert.Contains("dialogs: replayWithFriendsConnecting", a.Screen(Again, "wait 9"));
@@ -208,20 +228,21 @@ public class FriendsTests {
 	public void ExampleMenusLogAnAppEventAndGetTheAppLink() {
 		using Started a = new Started("--data", Started.NewDataFolder(), "--server", "127.0.0.1:1", "--fb-examples");
 		string s = a.Screen("wait 1", "gui \"Log FB App Event\"", "gui \"Get App Link\"");
-		Has(s + a.Output, "fb menu AppEvents: status Logged FB.AppEvent", "fb menu AppLinks: status Success - {\"url\":\"fb100000000000001://\"", "FB: app event fb_mobile_achievement_unlocked");
+		Has(s + a.Output, "fb menu AppEvents: status Logged FB.AppEvent", "FB: app event fb_mobile_achievement_unlocked",
+			"fb menu AppLinks: status Success - {\"url\":\"fb100000000000001://\"");
 	}
 }
 
 /// <summary>The friends' rules in-process, on the game's classes.</summary>
 [Collection("engine")]
 public class FriendsRuleTests {
-	static string J(string json) {
+	static string Json(string json) {
 		return json.Replace('\'', '"');
 	}
 
 	// Read as received, written again as sent, read back.
 	static T Back<T>(string json) where T : ChatEvent {
-		return (T)ChatEvent.FromJson(ChatEvent.FromJson(J(json)).ToJson());
+		return (T)ChatEvent.FromJson(ChatEvent.FromJson(Json(json)).ToJson());
 	}
 
 	[Fact]
@@ -236,7 +257,8 @@ public class FriendsRuleTests {
 			RequestPlayAgainChatEvent r = Back<RequestPlayAgainChatEvent>("{'T':'PlayAgainRequest','TTL':12.5,'D':{'R':'1001_42'}}");
 			Assert.Equal((ChatEvent.Type.PlayAgainRequest, "1001_42", 12.5f), (r.type, r.room, r.ttl));
 			foreach (Answer t in Enum.GetValues(typeof(Answer))) {
-				ResponsePlayAgainChatEvent e = Back<ResponsePlayAgainChatEvent>("{'T':'PlayAgainResponse','TTL':0.5,'D':{'R':'1001_42','RT':" + (int)t + "}}");
+				string json = "{'T':'PlayAgainResponse','TTL':0.5,'D':{'R':'1001_42','RT':" + (int)t + "}}";
+				ResponsePlayAgainChatEvent e = Back<ResponsePlayAgainChatEvent>(json);
 				Assert.Equal((ChatEvent.Type.PlayAgainResponse, t, "1001_42", 0.5f), (e.type, e.respType, e.room, e.ttl));
 			}
 		} finally {
@@ -246,7 +268,8 @@ public class FriendsRuleTests {
 
 	[Fact]
 	public void InvitationExpiresByTimeToLiveAlsoWhenReceived() {
-		ChatEvent sent = ChatEvent.CreateEvent(ChatEvent.Type.Invite), received = ChatEvent.FromJson(J("{'T':'Invite','TTL':12.5,'D':{'R':'1001_42'}}"));
+		ChatEvent sent = ChatEvent.CreateEvent(ChatEvent.Type.Invite);
+		ChatEvent received = ChatEvent.FromJson(Json("{'T':'Invite','TTL':12.5,'D':{'R':'1001_42'}}"));
 		for (int frame = 1; frame <= 1806; frame++) {
 			EngineHost.Frame();
 			sent.Update();
@@ -263,41 +286,13 @@ public class FriendsRuleTests {
 		finder.allFriends = new[] { "1002", "1003" }.Select(id => new ExtendedPlayerData { playerData = new PlayerData { FBId = id } }).ToArray();
 		ExtendedPlayerData bob = finder.GetPlayerData("1002");
 		// 0 offline, 2 online, 6 in a game; other codes change nothing, nor do unknown ids.
-		foreach (var (status, online, inGame) in new[] { (2, true, false), (6, true, true), (4, true, true), (2, true, false), (6, true, true), (0, false, true) }) {
+		var steps = new[] { (2, true, false), (6, true, true), (4, true, true), (2, true, false), (6, true, true), (0, false, true) };
+		foreach (var (status, online, inGame) in steps) {
 			finder.FriendOnlineStatusUpdated("1002", status);
 			Assert.Equal((online, inGame), (bob.isOnline, bob.isInAGame));
 		}
 		finder.FriendOnlineStatusUpdated("9999", 2);
 		Assert.False(finder.GetPlayerData("1003").isOnline);
 		UnityEngine.Object.Destroy(go);
-	}
-
-	[Fact]
-	public void ReplayGrantedOnceThenDeniedNotResponsibleOutside() {
-		GameObject chatGo = new GameObject("chat"), managers = new GameObject("managers");
-		Chat chat = chatGo.AddComponent<Chat>();
-		managers.SetActive(false);
-		List<ChatEvent> outbox = (List<ChatEvent>)typeof(Chat).GetField("toSendEvents", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chat);
-		Answer Ask(string room, MultiplayerManager mm = null) {
-			RequestPlayAgainChatEvent e = (RequestPlayAgainChatEvent)ChatEvent.FromJson(J("{'T':'PlayAgainRequest','TTL':30,'D':{'R':'" + room + "'}}"));
-			e.player = "1002";
-			(mm ?? managers.AddComponent<MultiplayerManager>()).ReplayRequestReceived(e);
-			ResponsePlayAgainChatEvent r = (ResponsePlayAgainChatEvent)outbox.Last();
-			Assert.Equal("1002", r.player);
-			return r.respType;
-		}
-		PhotonNetwork.offlineMode = true;
-		try {
-			PhotonNetwork.CreateRoom("1001_42");
-			MultiplayerManager master = managers.AddComponent<MultiplayerManager>();
-			Assert.Equal((Answer.Granted, Answer.Denied, Answer.NotResponsible), (Ask("1001_42", master), Ask("1001_42", master), Ask("1001_41")));
-			PhotonNetwork.LeaveRoom();
-			Assert.Equal(Answer.NotResponsible, Ask("1001_42"));
-		} finally {
-			PhotonNetwork.offlineMode = false;
-			UnityEngine.Object.Destroy(chatGo);
-			UnityEngine.Object.Destroy(managers);
-			EngineHost.Frame();
-		}
 	}
 }

@@ -4,13 +4,16 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 public class LaunchTests {
+	// Without a server, also while one runs at the default address.
+	static readonly string Nowhere = "127.0.0.1:" + Server.FreePort();
+
 	static float Fill(string screen) {
 		return float.Parse(Regex.Match(screen, @"fill UI/loadingScreen/progressbar: ([0-9.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
 	}
 
 	[Fact]
 	public void LoadingScreenShowsTipProgressAndConnectors() {
-		using (Started game = new Started("--data", Started.NewDataFolder())) {
+		using (Started game = new Started("--data", Started.NewDataFolder(), "--server", Nowhere)) {
 			string later = game.Screen("wait 3");
 			Assert.Contains("dialogs: loadingScreen", later);
 			Assert.Matches(@"tipText: \w+", later);
@@ -24,7 +27,8 @@ public class LaunchTests {
 
 	[Fact]
 	public void UnreadableSettingsLetTheGameGoOn() {
-		using (Started game = new Started("--data", Started.NewDataFolder(), "--settings-url", "file:///nonexistent/settings.json")) {
+		string[] args = { "--data", Started.NewDataFolder(), "--server", Nowhere, "--settings-url", "file:///nonexistent/settings.json" };
+		using (Started game = new Started(args)) {
 			string screen = game.Screen("wait 3");
 			Assert.Matches(@"ConfigConnector\s+text \S+connectorStatus: Disconnected", screen);
 			Assert.Matches(@"SocialConnector\s+text \S+connectorStatus: Connected", screen);
@@ -37,7 +41,7 @@ public class LaunchTests {
 	public void NewerVersionRequiredShowsDownloadDialog() {
 		string settings = Path.Combine(Started.NewDataFolder(), "settings.json");
 		File.WriteAllText(settings, "{\"min_v\":2}");
-		using (Started game = new Started("--data", Started.NewDataFolder(), "--settings-url", "file://" + settings)) {
+		using (Started game = new Started("--data", Started.NewDataFolder(), "--server", Nowhere, "--settings-url", "file://" + settings)) {
 			string screen = game.Screen("wait 3");
 			Assert.Contains("newUpdateDialog", screen);
 			Assert.Contains("A new version", screen);
@@ -48,7 +52,7 @@ public class LaunchTests {
 
 	[Fact]
 	public void GermanMachineGetsGermanTexts() {
-		using (Started game = new Started("de_DE.UTF-8", new[] { "--data", Started.NewDataFolder() })) {
+		using (Started game = new Started("de_DE.UTF-8", new[] { "--data", Started.NewDataFolder(), "--server", Nowhere })) {
 			string screen = game.Screen("wait 3");
 			Assert.Contains("tipTitleText: Tipp", screen);
 			Assert.Contains("Verbinde", screen);

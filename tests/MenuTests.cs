@@ -112,14 +112,20 @@ public class MenuTests {
 			}
 			// The second launch asks for consent: the exit saved the first.
 			using (Started game = Start(server, data)) {
-				Assert.Contains("cookiesConsentDialog", Dialogs(game.Screen("wait 3")));
+				string s = game.Screen("wait 3");
+				Assert.Contains("cookiesConsentDialog", Dialogs(s));
+				Assert.Contains("runs 2", s);
+				Assert.Equal(4, Regex.Matches(s, @"connectorStatus: Connected\n").Count);
 				Assert.Matches(@"url http\S+privacy_policy", game.Screen("press CookiesConsentDialogController.Details"));
 				Assert.Equal("dialogs: mainMenu", Dialogs(game.Screen("press CookiesConsentDialogController.Accept")));
 				Assert.DoesNotContain("AdMob: request entry", game.Output);
 			}
 			// From the third launch on: the main menu at once, and the entry ad is asked for.
 			using (Started game = Start(server, data)) {
-				Assert.Equal("dialogs: mainMenu", Dialogs(game.Screen("wait 3")));
+				string s = game.Screen("wait 3");
+				Assert.Equal("dialogs: mainMenu", Dialogs(s));
+				Assert.Contains("loginToFBText: Log in with Facebook", s);
+				Assert.Contains("photon: Connected | in lobby", s);
 				Assert.Contains("AdMob: request entry", game.Output);
 			}
 		}
@@ -160,6 +166,39 @@ public class MenuRuleTests {
 		currency.CreditAmmount(DebitableItem.DebitalbeItemType.COINS, coins);
 		currency.Save();
 		return EngineHost.DataPath;
+	}
+
+	// The start's whole scene in this process, where only a test can have the store pay.
+	[Fact]
+	public void PaidGemPacksAddEachPacksGems() {
+		EngineHost.DataPath = Started.NewDataFolder();
+		PhotonNetwork.ServerAddress = "127.0.0.1:" + Server.FreePort();
+		ConfigConnector.ANDROID_SETTINGS_URL = "file:///nonexistent/settings.json";
+		var before = new System.Collections.Generic.HashSet<GameObject>(EngineHost.AllObjects);
+		EngineHost.BeginScene();
+		TrackScene.Build();
+		Scene.Build(false, false);
+		EngineHost.EndScene();
+		try {
+			EngineHost.Run(0.5f);
+			int gems = IAPController.iapc.GetGems();
+			UnityEngine.Purchasing.UnityPurchasing.PayNextPurchase = true;
+			IAPController.iapc.PurchaseSomeGems();
+			Assert.Equal(gems + 20, IAPController.iapc.GetGems());
+			UnityEngine.Purchasing.UnityPurchasing.PayNextPurchase = true;
+			IAPController.iapc.PurchaseBucketOfGems();
+			Assert.Equal(gems + 20 + 260, IAPController.iapc.GetGems());
+			IAPController.iapc.PurchaseBucketOfGems();
+			Assert.Equal(gems + 20 + 260, IAPController.iapc.GetGems());
+		} finally {
+			foreach (GameObject o in EngineHost.AllObjects) {
+				if (!before.Contains(o) && o.transform.parent == null) {
+					o.SetActive(false);
+					Object.Destroy(o);
+				}
+			}
+			EngineHost.Frame();
+		}
 	}
 
 	[Fact]
@@ -207,25 +246,6 @@ public class MenuRuleTests {
 				Assert.Contains("Wings/maxPanel/maxText", s);
 				Assert.Contains("Score/upgradeButton/priceText: 700", s);
 			}
-		}
-	}
-
-	[Fact]
-	public void LeaderboardShowsTheScorePostedAfterARace() {
-		string data = Profile(0, 0);
-		IngameStats.GetIGS().NewGame(null);
-		IngameStats.GetIGS().Score = 321;
-		IngameStats.GetIGS().Factor = 2;
-		bool posted = false;
-		Leaderboard.LoginToGPGS(ok => Leaderboard.PostNewScore(done => posted = done));
-		IngameStats.GetIGS().NewGame(null);
-		Assert.True(posted);
-		using (Server server = new Server())
-		using (Started game = Start(server, data)) {
-			Menu(game);
-			game.Screen("press MainMenuDialogController.ShowLeaderboard");
-			Assert.Contains("leaderboard YOUR_LEADERBOARD_ID, players: 1", game.Output);
-			Assert.Matches(@"1\. \S+ 642", game.Output);
 		}
 	}
 

@@ -57,6 +57,7 @@ public class MultiplayerTests {
 			string sa = a.Screen("press MainMenuDialogController.PlayMultiplayer", "wait 1");
 			Has(sa, "dialogs: multiplayerLobby", "waitingForPlayers: Waiting for players...", "buttons: startEditingNicknameButton\n");
 			Assert.Matches(@"timer: 04:5\d:\d\d", sa);
+			Assert.Contains("join random room failed", a.Output);
 			string nickA = Get(sa, @"Me/playerName: (\S+)");
 
 			b.Send("press MainMenuDialogController.PlayMultiplayer");
@@ -92,6 +93,22 @@ public class MultiplayerTests {
 			Assert.Matches(@"dialogs: multiplayerLobby\n(.*\n)*.*room \S+ \(1\): \S+ \(master\) \(me\)", a.Screen("press RunFinishedDialogController.PlayAgain", "wait 2"));
 			Has(b.Screen("press RunFinishedDialogController.BackToMainMenu", "wait 2"), "dialogs: mainMenu", "photon: Connected | in lobby");
 			Assert.DoesNotContain("Exception", a.Quit() + b.Quit());
+		}
+	}
+
+	[Fact]
+	public void LobbyRowShowsTheProfilesLevelAfterANewLaunch() {
+		string data = Started.NewDataFolder();
+		using (Server server = new Server()) {
+			using (Started game = new Started("--data", data, "--server", server.Address)) {
+				game.Send("wait 3", "press Tutorial.SkipTutorial", "wait 1", "key +", "key +", "key Escape", "press ExitDialogController.Exit");
+				Assert.True(System.Threading.SpinWait.SpinUntil(() => game.HasExited, 30000));
+			}
+			using (Started game = new Started("--data", data, "--server", server.Address)) {
+				string s = game.Screen("wait 3", "press CookiesConsentDialogController.Accept", "press MainMenuDialogController.PlayMultiplayer", "wait 1");
+				// Level 7 is the player's level 4.
+				Has(s, "profile: level 7 |", "Me/playerLevel: 4\n");
+			}
 		}
 	}
 }

@@ -83,6 +83,10 @@ public class RaceTests {
 			Assert.Equal(gems + 45 - price, Num(s, @"\| gems (\d+) \| coins"));
 			s = game.Screen("press RunFinishedDialogController.BackToMainMenu", "wait 2");
 			Has(s, "dialogs: mainMenu", "photon: Connected | in lobby");
+			// The leaderboard keeps the better of the two races.
+			int best = Regex.Matches(game.Output, @"report score (\d+) on").Max(m => int.Parse(m.Groups[1].Value));
+			game.Screen("press MainMenuDialogController.ShowLeaderboard");
+			Assert.Matches(@"leaderboard YOUR_LEADERBOARD_ID, players: 1\s+1\. \S+ " + best + "\n", game.Output);
 			saved = Profile(s);
 			Assert.DoesNotContain("Exception", game.Quit());
 		}
@@ -150,14 +154,46 @@ public class RaceTests {
 	}
 
 	[Fact]
-	public void MenuBackgroundAndTrackEffectsRunWithoutErrors() {
+	public void BackInATrainingRaceAsksToLeaveUnlessTheRunnerIsDead() {
 		using (Server server = new Server())
 		using (Started game = Menu(server, Started.NewDataFolder())) {
-			game.Screen("wait 3", "press MainMenuDialogController.PlaySinglePlayer", "wait 3.1", "touch 540 347", "move 540 1500");
-			for (int i = 0; i < 15; i++) game.Send("release", "touch 540 1500", "wait 1");
-			string output = game.Quit();
-			Assert.DoesNotContain("Exception", output);
-			Assert.DoesNotContain("error:", output);
+			game.Screen("press MainMenuDialogController.PlaySinglePlayer", "wait 3.1", "touch 540 347", "move 540 1500", "wait 1");
+			string s = game.Screen("key Escape", "wait 0.1");
+			Has(s, "dialogs: exitFromTrainingGame", "areYouSureText: Do you really want to exit?", "exitButtonText: Exit", "closeButtonText: Close");
+			float distance = Num(s, @"distance ([\d.]+)");
+			s = game.Screen("press UIController.HideAllDialogs", "wait 1");
+			Assert.Contains("dialogs: -", s);
+			Assert.True(Num(s, @"distance ([\d.]+)") > distance);
+			Has(game.Screen("move 900 1500", "wait 0.05", "key Escape"), "race: PlayerIsDead", "dialogs: -");
+			s = game.Screen("wait 2.2", "key Escape", "press SinglePlayerManager.BackToMainMenu", "wait 2");
+			Has(s, "dialogs: mainMenu", "photon: Connected | in lobby");
+		}
+	}
+
+	[Fact]
+	public void DailyChallengeLettersCompleteItAndPayTheDaysGemsOnce() {
+		string data = Started.NewDataFolder();
+		using Server server = new Server();
+		using (Started game = Menu(server, data)) {
+			string play = "press MainMenuDialogController.PlaySinglePlayer", gems = @"\| gems (\d+) \| coins";
+			string s = game.Screen(play, "wait 3.1", "touch 540 347", "move 540 1500"), before = s;
+			// A letter at every 40 units of a race: a word of up to six letters takes two races.
+			for (int i = 0; i < 300 && !s.Contains("played sound: dcComplete"); i++) {
+				before = s;
+				s = game.Screen("release", "touch 540 1500", "wait 0.5");
+				if (s.Contains("dialogs: gameFinished")) {
+					s = game.Screen("wait 4", "press RunFinishedDialogController.PlayAgain", "wait 3.1", "touch 540 347", "move 540 1500");
+				}
+			}
+			Assert.Matches("PROG_CHAR.*/Yes/", s);
+			Assert.DoesNotMatch("PROG_CHAR.*/No/", s);
+			// Day 1 of a new profile: one gem.
+			Assert.Equal(Num(before, gems) + 1, Num(s, gems));
+			Race(game);
+			Assert.Single(Regex.Matches(game.Output, "played sound: dcComplete"));
+		}
+		using (Started again = new Started("--data", data, "--server", server.Address)) {
+			Assert.DoesNotMatch("PROG_CHAR.*/No/", again.Screen("wait 3", "key c"));
 		}
 	}
 }

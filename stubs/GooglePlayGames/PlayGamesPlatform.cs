@@ -1,7 +1,7 @@
 // Stand-in for Google Play Games Services for Unity (GooglePlayGames.PlayGamesPlatform): no Google
-// account here. Authenticate signs in a local player at once (named PlayGamesPlatform.PlayerName,
-// the machine's user name unless set); ReportScore keeps each player's best score per board in
-// gpgs_scores.json in Application.persistentDataPath, and ShowLeaderboardUI prints a board.
+// account here. Authenticate signs in a local player at once, named as the machine's user;
+// ReportScore keeps each player's best score per board in gpgs_scores.json in
+// Application.persistentDataPath, and ShowLeaderboardUI prints a board.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +15,6 @@ namespace GooglePlayGames
     public class PlayGamesPlatform : ISocialPlatform
     {
         public static bool DebugLogEnabled;
-        public static string PlayerName = Environment.UserName;
         public static PlayGamesPlatform Instance { get; private set; }
 
         private readonly LocalUser user = new LocalUser();
@@ -37,7 +36,7 @@ namespace GooglePlayGames
             public void Authenticate(Action<bool> callback)
             {
                 authenticated = true;
-                Debug.Log("GooglePlayGames: signed in as " + PlayerName);
+                Debug.Log("GooglePlayGames: signed in as " + Environment.UserName);
                 if (callback != null) callback(true);
             }
         }
@@ -58,8 +57,8 @@ namespace GooglePlayGames
                 JSONNode all = Load();
                 JSONNode entries = all[board];
                 if (entries == null) { entries = new JSONObject(); all.Add(board, entries); }
-                if (entries[PlayerName] == null || entries[PlayerName].AsDouble < score)
-                    entries.Add(PlayerName, new JSONNumber(score));
+                if (entries[Environment.UserName] == null || entries[Environment.UserName].AsDouble < score)
+                    entries.Add(Environment.UserName, new JSONNumber(score));
                 Directory.CreateDirectory(Application.persistentDataPath);
                 File.WriteAllText(ScoresFile, all.ToString());
             }

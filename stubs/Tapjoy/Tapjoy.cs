@@ -16,13 +16,12 @@ namespace TapjoyUnity.Internal
 {
     public sealed class ApiBindingAndroid
     {
-        /// <summary>The installed binding, null until Install.</summary>
-        public static ApiBindingAndroid Instance { get; private set; }
+        static bool installed;
 
         public static void Install()
         {
-            if (Instance != null) return;
-            Instance = new ApiBindingAndroid();
+            if (installed) return;
+            installed = true;
             Debug.Log("Tapjoy: Android API binding installed");
             // The runtime asks the game's callbacks (its TapjoyRuntimeCallbacks class) for the user id.
             foreach (var t in typeof(ApiBindingAndroid).Assembly.GetTypes())

@@ -1,6 +1,6 @@
 // Stand-in for Unity's engine (UnityEngine): AndroidJavaClass/AndroidJavaObject answering the
-// java.util.Locale calls of Texts (Locale.getDefault(), Locale.US, getDisplayLanguage, getLanguage)
-// from this machine's culture (LANG/LC_ALL); any other Java call answers the default value.
+// java.util.Locale calls of Texts (Locale.getDefault(), Locale.US, getDisplayLanguage) from this
+// machine's culture (LANG/LC_ALL); any other Java call answers the default value.
 using System;
 using System.Globalization;
 
@@ -11,11 +11,7 @@ namespace UnityEngine
         readonly string className;
         readonly string language;
 
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            this.className = className.Replace('/', '.');
-            if (IsLocale && args.Length > 0) language = args[0] as string;
-        }
+        public AndroidJavaObject(string className) { this.className = className.Replace('/', '.'); }
 
         AndroidJavaObject(string className, string language) : this(className) { this.language = language; }
 
@@ -35,15 +31,13 @@ namespace UnityEngine
 
         public T GetStatic<T>(string fieldName)
         {
-            if (IsLocale && (fieldName == "US" || fieldName == "ENGLISH")) return (T)(object)new AndroidJavaObject(className, "en");
+            if (IsLocale && fieldName == "US") return (T)(object)new AndroidJavaObject(className, "en");
             return default(T);
         }
 
         public T Call<T>(string methodName, params object[] args)
         {
-            if (!IsLocale || language == null) return default(T);
-            if (methodName == "getLanguage") return (T)(object)language;
-            if (methodName != "getDisplayLanguage") return default(T);
+            if (!IsLocale || language == null || methodName != "getDisplayLanguage") return default(T);
             // The language's name in the given locale's language: English names for an English locale.
             string inLanguage = args.Length > 0 && args[0] is AndroidJavaObject l ? l.language : DefaultLanguage();
             try

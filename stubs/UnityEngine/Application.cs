@@ -11,7 +11,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
 
         internal static void Advance()
@@ -19,7 +18,6 @@ namespace UnityEngine
             frameCount++;
             unscaledDeltaTime = 1f / 60f;
             deltaTime = unscaledDeltaTime * timeScale;
-            unscaledTime += unscaledDeltaTime;
             time += deltaTime;
         }
     }

@@ -6,21 +6,16 @@ namespace UnityEngine
 {
     public enum KeyCode { Escape = 27 }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended }
-
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     public static class Input
     {
         static bool held, downEdge, upEdge, upPending, seenByFrame;
-        static Vector2 pos, delta;
-        static TouchPhase phase;
+        static Vector2 pos;
         static readonly HashSet<string> keysDown = new HashSet<string>();
 
         static string Key(string name) { return name.ToLowerInvariant(); }
@@ -31,15 +26,10 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return button == 0 && downEdge; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && upEdge; }
 
-        public static int touchCount { get { return held || upEdge ? 1 : 0; } }
-
-        public static Touch GetTouch(int index)
+        public static Touch[] touches
         {
-            if (index != 0 || touchCount == 0) throw new System.ArgumentException("Index out of bounds.");
-            return new Touch { fingerId = 0, position = pos, deltaPosition = delta, phase = phase };
+            get { return held || upEdge ? new[] { new Touch { fingerId = 0, position = pos } } : new Touch[0]; }
         }
-
-        public static Touch[] touches { get { return touchCount == 0 ? new Touch[0] : new[] { GetTouch(0) }; } }
 
         public static bool GetKey(string name) { return keysDown.Contains(Key(name)); }
         public static bool GetKeyDown(string name) { return keysDown.Contains(Key(name)); }
@@ -51,16 +41,9 @@ namespace UnityEngine
             held = downEdge = true;
             upEdge = upPending = seenByFrame = false;
             pos = new Vector2(x, y);
-            delta = Vector2.zero;
-            phase = TouchPhase.Began;
         }
 
-        internal static void HostMove(float x, float y)
-        {
-            delta = new Vector2(x, y) - pos;
-            pos = new Vector2(x, y);
-            if (phase != TouchPhase.Began) phase = TouchPhase.Moved;
-        }
+        internal static void HostMove(float x, float y) { pos = new Vector2(x, y); }
 
         // A finger lifted before any frame saw it go down stays down for that one frame.
         internal static void HostUp()
@@ -69,7 +52,6 @@ namespace UnityEngine
             if (!seenByFrame) { upPending = true; return; }
             held = false;
             upEdge = true;
-            phase = TouchPhase.Ended;
         }
 
         // A pressed key is down (GetKeyDown, GetKey) for the next frame.
@@ -80,8 +62,6 @@ namespace UnityEngine
             seenByFrame = true;
             downEdge = false;
             upEdge = false;
-            delta = Vector2.zero;
-            if (phase == TouchPhase.Began || phase == TouchPhase.Moved) phase = TouchPhase.Stationary;
             if (upPending) { upPending = false; HostUp(); }
             keysDown.Clear();
         }
