@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Places gems, generated collectibles and coins on tiles, with the chance of each depending on the
-/// distance travelled.
+/// Places gems, generated collectibles, daily-challenge letters and coins on tiles, with the chance
+/// of each depending on the distance travelled.
 /// </summary>
 public class AdvanceCollectiblesSetter :  CollectiblesSetter {
     
