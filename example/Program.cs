@@ -95,7 +95,8 @@ public static class Program
             case "release": EngineHost.TouchUp(); break;
             case "key": EngineHost.PressKey(rest); break;
             case "gui":
-                if (!EngineHost.ClickGui(rest.Trim('"'))) Console.WriteLine("error: no GUI button " + rest.Trim('"'));
+                string label = rest.Trim('"');
+                if (!EngineHost.ClickGui(label)) Console.WriteLine("error: no GUI button " + label);
                 break;
             case "focus": EngineHost.Broadcast("OnApplicationFocus", bool.Parse(rest)); break;
             case "pause": EngineHost.Broadcast("OnApplicationPause", bool.Parse(rest)); break;

@@ -191,12 +191,7 @@ public class MenuRuleTests {
 			IAPController.iapc.PurchaseBucketOfGems();
 			Assert.Equal(gems + 20 + 260, IAPController.iapc.GetGems());
 		} finally {
-			foreach (GameObject o in EngineHost.AllObjects) {
-				if (!before.Contains(o) && o.transform.parent == null) {
-					o.SetActive(false);
-					Object.Destroy(o);
-				}
-			}
+			InProcess.DestroyRootsSince(before);
 			EngineHost.Frame();
 		}
 	}

@@ -189,12 +189,7 @@ public class MultiplayerRuleTests : IDisposable {
 
 	public void Dispose() {
 		PhotonNetwork.offlineMode = false;
-		foreach (GameObject o in EngineHost.AllObjects) {
-			if (!before.Contains(o) && o.transform.parent == null) {
-				o.SetActive(false);
-				UnityEngine.Object.Destroy(o);
-			}
-		}
+		InProcess.DestroyRootsSince(before);
 		EngineHost.Frame();
 	}
 

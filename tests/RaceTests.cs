@@ -216,12 +216,7 @@ public class RaceRuleTests : IDisposable {
 	}
 
 	public void Dispose() {
-		foreach (GameObject o in EngineHost.AllObjects) {
-			if (!before.Contains(o) && o.transform.parent == null) {
-				o.SetActive(false);
-				UnityEngine.Object.Destroy(o);
-			}
-		}
+		InProcess.DestroyRootsSince(before);
 	}
 
 	static void Call(object o, string method) {

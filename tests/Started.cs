@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -172,5 +173,18 @@ public sealed class Server : IDisposable {
 
 	public void Dispose() {
 		Stop();
+	}
+}
+
+/// <summary>For the tests that build scene objects in this process.</summary>
+public static class InProcess {
+	/// <summary>Deactivates and destroys the root objects that are not in before.</summary>
+	public static void DestroyRootsSince(HashSet<UnityEngine.GameObject> before) {
+		foreach (UnityEngine.GameObject o in UnityEngine.EngineHost.AllObjects) {
+			if (!before.Contains(o) && o.transform.parent == null) {
+				o.SetActive(false);
+				UnityEngine.Object.Destroy(o);
+			}
+		}
 	}
 }
