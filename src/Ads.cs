@@ -34,6 +34,8 @@ public class Ads : MonoBehaviour
             {
 #if UNITY_ANDROID && !UNITY_EDITOR
 				adsProvider = new AdsBalancerAndroid(gameObject);
+#else
+				adsProvider = new DummyAdsProvider();
 #endif
             }
 		}

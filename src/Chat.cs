@@ -129,7 +129,10 @@ public class Chat: MonoBehaviour, IChatClientListener {
 
     // At most one received event is handled per frame; the rest wait and keep ageing by ttl.
     ReceiveEvent();
-    SendEvents();
+    // Until the connection completes, the events wait in the queue.
+    if (isConnected) {
+      SendEvents();
+    }
   }
 
   private void UpdateEvents(List<ChatEvent> events) {

@@ -38,9 +38,8 @@ public class CoinsController {
 
   public string GenerateCoin(float distance) {
     int dprop = 0;
-    // Beyond 450 the last gap of 18 applies; a distance of exactly 450 falls through the loop and
-    // uses the first band.
-    if (atDist[atDist.Length - 1] < distance) {
+    // From 450 on the last gap of 18 applies.
+    if (atDist[atDist.Length - 1] <= distance) {
       dprop = afterDist.Length - 1;
     } else {
       for (int i = 0; i < atDist.Length; i++) {

@@ -12,10 +12,11 @@ public class DummyPlayers : MonoBehaviour {
 	private Dictionary<string, GameObject> dummies = new Dictionary<string, GameObject>();
 
 	public void AddDummyPlayer(string id, GameObject player){
-		// A duplicate id keeps the first entry, yet the new object is still reparented and the
-		// callback still fires.
+		// A duplicate id keeps the first entry and destroys the new object, which no removal would
+		// reach; the callback still fires.
 		if (dummies.ContainsKey (id)) {
 			print ("DUMMY ALREADY ADDED: " + id);
+			Destroy (player);
 			print ("all dummies: ");
 			foreach (string key in dummies.Keys) {
 				print (key);

@@ -17,10 +17,15 @@ public class FBPicLoader : MonoBehaviour
     private string userId;
     private string url;
     /// <summary>
-    /// False from the moment a request is dequeued until its sprite is ready. Update starts the
-    /// next request only when this is true.
+    /// False from the moment a request is dequeued until its sprite is ready or it is given up.
+    /// Update starts the next request only when this is true.
     /// </summary>
     private bool isNotLoading = true;
+    /// <summary>
+    /// True once this request's picture has been downloaded: if it is still rejected, it is given
+    /// up instead of being downloaded again, so that the queue goes on.
+    /// </summary>
+    private bool isDownloaded;
 
     public delegate void PictureLoadedDelegate(string userId);
     public PictureLoadedDelegate pld;
@@ -56,6 +61,7 @@ public class FBPicLoader : MonoBehaviour
     {
         userId = userData[0];
         url = userData[1];
+        isDownloaded = false;
         LoadImageFromFileOrStartDownloadingFromServer();
     }
 
@@ -78,11 +84,12 @@ public class FBPicLoader : MonoBehaviour
         if (File.Exists(filePath) && ShouldNotDownloadAgain(filePath))
         {
             byte[] bytes = File.ReadAllBytes(filePath);
-            // A file under 600 bytes is not treated as a picture; it is fetched again.
+            // A file under 600 bytes is not treated as a picture; it is fetched again, once.
             if (bytes.Length < 600)
             {
                 Debug.Log("file too samll, load from internet...");
-                imagewww = new WWW(url);
+                imagewww = isDownloaded ? null : new WWW(url);
+                isNotLoading = isDownloaded;
                 return;
             }
             // LoadImage replaces the 2x2 size with the image's own size.
@@ -97,7 +104,8 @@ public class FBPicLoader : MonoBehaviour
             {
                 Debug.Log("file corrupted, delete now and try to load from internet again!");
                 File.Delete(filePath);
-                imagewww = new WWW(url);
+                imagewww = isDownloaded ? null : new WWW(url);
+                isNotLoading = isDownloaded;
             }
         }
         else
@@ -117,6 +125,8 @@ public class FBPicLoader : MonoBehaviour
             File.Delete(filePath);
         }
         File.WriteAllBytes(filePath, imagewww.bytes);
+        imagewww.Dispose();
+        isDownloaded = true;
         LoadImageFromFileOrStartDownloadingFromServer();
     }
 

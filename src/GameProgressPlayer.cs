@@ -39,7 +39,7 @@ public class GameProgressPlayer : MonoBehaviour {
     }
 
     public bool IsNicknameSet() {
-        return string.IsNullOrEmpty(nickname.text.Trim());
+        return !string.IsNullOrEmpty(nickname.text.Trim());
     }
 
     public void SetProgress(float progress) {

@@ -30,15 +30,15 @@ public class GameStats {
 		// A stored level of 0 means nothing has been saved yet. Below it is reset to the start
 		// level 4, and sound and music default to on.
 		Level = (this.isDemoMode ? 29 : SecurePlayerPrefs.GetInt (LEVEL));
-		if (null != DataHolder.dh) {
-			DataHolder.dh.playerData.level = GetPlayerLevel ();
-		}
 		IsMusicOn =	1 == SecurePlayerPrefs.GetInt (MUSIC_ON);
 		IsSoundOn =	1 == SecurePlayerPrefs.GetInt (AUDIO_ON);
 		if (Level == 0) {
 			Level = 4;
 			IsMusicOn = true;
 			IsSoundOn = true;
+		}
+		if (null != DataHolder.dh) {
+			DataHolder.dh.playerData.level = GetPlayerLevel ();
 		}
 		// Counts this launch; the stored value is only updated by SaveAll.
 		RunCount = SecurePlayerPrefs.GetInt (RUN_COUNT) + 1;

@@ -123,7 +123,8 @@ public class GameTiles {
             int k = (GetFirstTileIndex() + i) % tiles.Length;
             int j = (GetFirstTileIndex() + i + 1) % tiles.Length;
             if (tiles[k].transform.position.y <= ypos) {
-                if (tiles[j].transform.position.y > ypos) {
+                // The topmost tile has none above it: the ring wraps to the lowest.
+                if (i == tiles.Length - 1 || tiles[j].transform.position.y > ypos) {
                     return k;
                 }
             }
@@ -193,7 +194,7 @@ public class GameTiles {
     public void ClearRelayPoints() {
 
         for (int i = relayPoints.Count - 1; i >=0; --i) {
-            Controller.c.GetCache().PutObject(relayPoints[i].gameObject);
+            RemoveRelayPoint(relayPoints[i]);
         }
         relayPoints.Clear();
     }

@@ -67,10 +67,11 @@ public class HUDItem : MonoBehaviour
     private void Init ()
     {
         InitStyle ();
-        // The rects must exist before RecalcAnim, which sizes sprites from iconRect.
+        // The rects must exist before RecalcAnim, which sizes sprites from iconRect and the
+        // background rects.
         InitRects ();
-        RecalcAnim ();
         RecalcBGRect ();
+        RecalcAnim ();
     }
 
     private void InitStyle ()

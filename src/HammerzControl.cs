@@ -72,6 +72,8 @@ public class HammerzControl : MonoBehaviour {
 			isOpening[i] = true;
 			leftPos[i].x = -leftExtents[i];
 			rightPos[i].x = rightExtents[i];
+			leftHammerz[i].transform.localPosition = leftPos[i];
+			rightHammerz[i].transform.localPosition = rightPos[i];
 		}
 	}
 

@@ -40,8 +40,10 @@ public class InvitationDialog : DialogController
     {
         inviteChatEvent = e;
         this.room = room;
-        // GetPlayerData returns null for an inviter who is not in the friend list.
-        playerNameText.text = FriendsFinder.ff.GetPlayerData (inviteChatEvent.player).playerData.realName;
+        // GetPlayerData returns null for an inviter who is not in the friend list; the inviter's id
+        // is shown then.
+        ExtendedPlayerData inviter = FriendsFinder.ff.GetPlayerData (inviteChatEvent.player);
+        playerNameText.text = (null == inviter) ? inviteChatEvent.player : inviter.playerData.realName;
         Show ();
     }
 

@@ -150,9 +150,7 @@ public class MainMenuDialogController : DialogController
             UpdateFBButtons();
         }
 
-        // GetKey is true on every frame the key is held, so the exit dialog is requested
-        // repeatedly while Escape stays down.
-        if (Input.GetKey(KeyCode.Escape)) {
+        if (Input.GetKeyDown(KeyCode.Escape)) {
             UIController.uic.ShowExitDialog();
         }
          

@@ -81,10 +81,12 @@ public class MultiplayerStateManager : MonoBehaviour {
 		if(state == States.WaitingForMasterToStart){
 			state = States.WaitingForOtherPlayers;
 			timeout = WAITING_FOR_OTHER_PLAYERS_TIMEOUT;			
+			stateHasChanged = true;
 		} else if(state == States.WaitingForOtherPlayers){
 			state = (PhotonNetwork.otherPlayers.Length > 0) ? States.WaitingForOtherPlayers : States.WaitingForPlayers;
 			if(state == States.WaitingForPlayers){
 				timeout = WAITING_FOR_PLAYERS_TIMEOUT;
+				stateHasChanged = true;
 			}else{
 				timeout = WAITING_FOR_OTHER_PLAYERS_TIMEOUT;
 			}

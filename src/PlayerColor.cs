@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +7,8 @@ using UnityEngine;
 public class PlayerColor : MonoBehaviour {
 
 	static int colorIndex = 0;
+	// Colours of destroyed players, handed out again before the next new one.
+	static List<int> freeColors = new List<int>();
 
 	static Color orange = new Color(1,0.5f,0);
 	static Color rosa = new Color(1,0.26f,0.99f);
@@ -18,8 +21,11 @@ public class PlayerColor : MonoBehaviour {
 	public TrailController trail;
 	public PlayerAuraController aura;
 
+	int colorSlot;
+
 	public static void ResetColorIndex() {
 		colorIndex = 0;
+		freeColors.Clear();
 	}
 
 	public void SetColor(Color c) {
@@ -36,13 +42,15 @@ public class PlayerColor : MonoBehaviour {
 	}
 
 	public void Awake() {
-		// With four colours the fifth player gets colours[0] again.
-		SetColor(colors[colorIndex++ % colors.Length]);
+		// A freed colour first; with four colours the fifth live player gets colours[0] again.
+		colorSlot = 0 < freeColors.Count ? freeColors[0] : colorIndex++ % colors.Length;
+		freeColors.Remove(colorSlot);
+		SetColor(colors[colorSlot]);
 	}
 
 	public void OnDestroy() {
-		// Steps the index back so the next player created reuses a colour. It wraps from 0 to 3
-		// instead of going negative.
-		colorIndex = colorIndex == 0 ? colors.Length - 1 : colorIndex - 1;
+		// Gives this player's colour back, so the next player created reuses it and no colour of a
+		// live player is handed out again.
+		freeColors.Add(colorSlot);
 	}
 }

@@ -32,6 +32,10 @@ public class PlayerLobbyManager : MonoBehaviour {
 		SetNicknameGUI (false);
 	}
 
+	public void OnDisable() {
+		MultiplayerManager.mm.OnNewPlayerConnected -= OnNewPlayerConnected;
+	}
+
 	public bool IsPlayerInTheLobby(string id) {
 		foreach (LobbyPlayerInfo LPI in lobbyPlayers) {
 			if (LPI.gameObject.gameObject.activeSelf && id.Equals (LPI.playerId)) {
@@ -88,8 +92,7 @@ public class PlayerLobbyManager : MonoBehaviour {
 		}
 		waitingForPlayers.SetActive(true);
 
-		// Init runs on every OnEnable and adds the handler again each time; no line shown removes
-		// it.
+		// Init runs on every OnEnable and adds the handler; OnDisable removes it.
 		MultiplayerManager.mm.OnNewPlayerConnected += OnNewPlayerConnected;
 
         OnNewPlayerConnected();

@@ -13,7 +13,7 @@ public class PlayerUtils {
 			pcs [i] = (PlayerController)uos[i];
 		}
 		Array.Sort (pcs, delegate(PlayerController x, PlayerController y) {
-			if(x.photonView.owner == null) return -1;
+			if(x.photonView.owner == null) return y.photonView.owner == null ? 0 : -1;
 			if(y.photonView.owner == null) return 1;
 			// Subtracting the IDs is fine because Photon player IDs are small positive ints.
 			return x.photonView.owner.ID - y.photonView.owner.ID;

@@ -55,10 +55,11 @@ public class Texts {
     }
 
     /// <summary>
-    /// Calls java.util.Locale through the Android JNI bridge, so this only works on an Android
-    /// device.
+    /// Calls java.util.Locale through the Android JNI bridge on an Android device; elsewhere, and
+    /// in the editor, the system language names the language.
     /// </summary>
     private static string DetectLang() {
+#if UNITY_ANDROID && !UNITY_EDITOR
         AndroidJavaClass cls_Locale = new AndroidJavaClass("java/util/Locale");
         AndroidJavaObject obj_Locale = cls_Locale.CallStatic<AndroidJavaObject>("getDefault");
         AndroidJavaObject obj_Locale_US = cls_Locale.GetStatic<AndroidJavaObject>("US");
@@ -66,6 +67,9 @@ public class Texts {
         // example "German" rather than "Deutsch".
         string displayName = obj_Locale.Call<string>("getDisplayLanguage", obj_Locale_US);
         return displayName;
+#else
+        return Application.systemLanguage.ToString();
+#endif
     }
 
     /// <summary>

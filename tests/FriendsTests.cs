@@ -121,6 +121,10 @@ public class FriendsTests {
 		Assert.Contains(Home, Both(a, Commands("wait 10.5"), b, Commands("wait 10.5"))[1]);
 		Assert.Contains(Invited, Both(a, Commands(Invite, "wait 1"), b, Commands("wait 1"))[1]);
 		Assert.Contains(Home, b.Screen("press InvitationDialog.Decline", "wait 0.5"));
+		// From someone not on Bob's friend list: named by the id.
+		using Started c = Game(server, User("1003", "Cy Cole", "1002", "Bob Baker"));
+		Both(c, Menu.Concat(Commands(Friends, "wait 3", Invite, "wait 1")).ToArray(), b, Commands("wait 13"));
+		Has(b.Screen("wait 1"), Invited, "playerNameText: 1003");
 	}
 
 	[Fact]
@@ -221,6 +225,11 @@ public class FriendsTests {
 		File.SetCreationTimeUtc(cached, DateTime.UtcNow.AddDays(-3.01));
 		a.Screen(load, "wait 0.5");
 		Assert.Equal((2, 4), (Count("Load from internet"), Count("file loaded!")));
+		// A download still too small is given up, and the next picture loads.
+		string small = Path.Combine(data, "small.png");
+		File.WriteAllBytes(small, new byte[100]);
+		a.Screen("press FBPicLoader.LoadPicForUser 1003 file://" + small, "press FBPicLoader.LoadPicForUser 1004 file://" + pic, "wait 0.5");
+		Assert.Equal((4, 5), (Count("Load from internet"), Count("file loaded!")));
 		Assert.DoesNotContain("NullReference", a.Output);
 	}
 

@@ -317,6 +317,22 @@ public class MultiplayerRuleTests : IDisposable {
 	}
 
 	[Fact]
+	public void ALeftPlayersColourGoesToTheNextNotALiveOnes() {
+		PlayerColor.ResetColorIndex();
+		SpriteRenderer Runner() {
+			GameObject go = Make("runner");
+			SpriteRenderer sprite = Add<SpriteRenderer>(go);
+			Add<PlayerColor>(go);
+			return sprite;
+		}
+		SpriteRenderer first = Runner(), second = Runner(), third = Runner();
+		Color firsts = first.color;
+		UnityEngine.Object.Destroy(first.gameObject);
+		EngineHost.Frame();
+		Assert.Equal(new[] { firsts, second.color, third.color }, new[] { Runner().color, second.color, third.color }.Distinct());
+	}
+
+	[Fact]
 	public void MasterHandsOutPlacesInOrderAndTimesNeverGoBack() {
 		mm.playerNames = new Dictionary<string, string> { { "b", "Bea" }, { "c", "Cy" }, { "d", "Di" } };
 		Game game = new Game(5);

@@ -341,6 +341,7 @@ public class RaceRuleTests : IDisposable {
 		Assert.Equal("TILE_1", tiles.GetNextTile(-1f).tag);
 		Assert.Equal(total, tiles.GetNextTile(-1f).StartsAtDistance, 2);
 		Assert.Equal(0f, tiles.GetNextTileStartPosition(-1f), 2);
+		Assert.Equal("TILE_1", tiles.GetCurrentTile(1f).tag);
 		tiles.DestroyTiles();
 
 		// The bot's shortcut: the finish becomes the tile after the runner's.

@@ -150,7 +150,13 @@ namespace MeldaDor
 		/// <summary>Open the application rating web page at our URL.</summary>
 		public void LaunchRatePage()
 		{
+#if UNITY_ANDROID
 			Application.OpenURL(androidUrl);
+#elif UNITY_IOS
+			Application.OpenURL(iosUrl);
+#else
+			Application.OpenURL(fallbackUrl);
+#endif
 		}
 
 		private void Awake()

@@ -31,9 +31,7 @@ namespace UnityEngine
             get { return held || upEdge ? new[] { new Touch { fingerId = 0, position = pos } } : new Touch[0]; }
         }
 
-        public static bool GetKey(string name) { return keysDown.Contains(Key(name)); }
         public static bool GetKeyDown(string name) { return keysDown.Contains(Key(name)); }
-        public static bool GetKey(KeyCode key) { return GetKey(key.ToString()); }
         public static bool GetKeyDown(KeyCode key) { return GetKeyDown(key.ToString()); }
 
         internal static void HostDown(float x, float y)
@@ -54,7 +52,7 @@ namespace UnityEngine
             upEdge = true;
         }
 
-        // A pressed key is down (GetKeyDown, GetKey) for the next frame.
+        // A pressed key is down (GetKeyDown) for the next frame.
         internal static void HostKey(string name) { keysDown.Add(Key(name)); }
 
         internal static void EndFrame()

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
         readonly Task fetch;
@@ -61,5 +61,8 @@ namespace UnityEngine
         public string error { get { return isDone ? failure : null; } }
         public byte[] bytes { get { return isDone ? data : new byte[0]; } }
         public string text { get { return isDone ? Encoding.UTF8.GetString(data) : ""; } }
+
+        // Lets the fetched bytes go, as Unity frees a request.
+        public void Dispose() { data = new byte[0]; }
     }
 }
