@@ -74,8 +74,7 @@ public class AdsBalancerAndroid : AdsProvider
 
 	bool AdsProvider.IsInterstitialAdLoaded()
 	{
-        bool isLoaded = currInterstitialAdProvider.IsInterstitialAdLoaded();
-        return isLoaded;
+        return currInterstitialAdProvider.IsInterstitialAdLoaded();
 	}
 
 	void AdsProvider.CloseVisibleAds()

@@ -118,7 +118,7 @@ public class Cache: MonoBehaviour {
         GameObject go;
         if (s.Count == 0) {
             // The pool grows without limit: a new clone is made whenever the stack is empty.
-            go = (GameObject)Instantiate(originals[tag]);
+            go = Instantiate(originals[tag]);
             go.transform.parent = transform;
         } else {
             go = s.Pop();

@@ -4,13 +4,13 @@ public enum CustomAuthenticationType : byte {
     None = byte.MaxValue,
 
     /// <summary>Gameserver's Custom Authentication service. Set parameters like user and token via AddAuthParameter().</summary>
-    Custom = (byte)0,
+    Custom = 0,
 
     /// <summary>Steam's Custom Authentication service. Set token and ticket via AddAuthParameter(). Other parameters are not used.</summary>
-	Steam = (byte)1,
+	Steam = 1,
 
     /// <summary>Facebook's Custom Authentication service. Set token and ticket via AddAuthParameter(). Other parameters are not used.</summary>
-	Facebook = (byte)2,
+	Facebook = 2,
 }
 
 /// <summary>Options for authentication modes.</summary>
