@@ -220,10 +220,10 @@ public class AgentStateController
     {
         // The camera-to-player gap is clamped to ±2, giving a factor of 0.5..3.5. A centred player
         // gets 2; a player 2 units below the camera gets 3.5.
-        float f = 2f;
+        float maxDist = 2f;
         float dist = Camera.main.transform.position.y - Controller.c.playerController.transform.position.y;
-        dist = Math.Max(-f, Math.Min(f, dist));
-        return 0.5f + 3f * (dist + f) / (2 * f);
+        dist = Math.Max(-maxDist, Math.Min(maxDist, dist));
+        return 0.5f + 3f * (dist + maxDist) / (2 * maxDist);
     }
 
     public void FinishLineReached(float atDistance, RelayPoint[] finishPoints)

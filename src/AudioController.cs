@@ -131,8 +131,8 @@ public class AudioController : MonoBehaviour
         if (isSoundOn)
         {
             // Effects use this object's own AudioSource, separate from the music source.
-            AudioSource aa = GetComponent<AudioSource>();
-            aa.PlayOneShot(clip, volume);
+            AudioSource effectsSource = GetComponent<AudioSource>();
+            effectsSource.PlayOneShot(clip, volume);
         }
     }
 

@@ -30,7 +30,7 @@ public class BoostsController : MonoBehaviour {
 	public void Awake() {
 		shieldController.prices = shieldUpgradePrices;
 		shieldController.ItemNameText.text = Texts.BoostNameShield;
-		shieldController.ItemDescText.text = Texts.BoostDeskShield;
+		shieldController.ItemDescText.text = Texts.BoostDescShield;
 
 		wingsController.prices = wingsUpgradePrices;
 		wingsController.ItemNameText.text = Texts.BoostNameWings;

@@ -22,21 +22,21 @@ public class ColorChanger : MonoBehaviour
     /// <summary>
     /// The cycle starts at index 1 because the start colour is already colors[0].
     /// </summary>
-    private int tc = 1;
+    private int targetColorIndex = 1;
 
-    private void SetRandomColor()
+    private void SetNextColor()
     {
-        tc++;
+        targetColorIndex++;
 
-        if (tc >= colors.Length)
+        if (targetColorIndex >= colors.Length)
         {
-            tc = 0;
+            targetColorIndex = 0;
         }
     }
 
     public void ResetColor()
     {
-        tc = 1;
+        targetColorIndex = 1;
         c = DEFAULT_COLOR;
 
         GetComponent<SpriteRenderer>().color = c;
@@ -52,13 +52,13 @@ public class ColorChanger : MonoBehaviour
     {
         // Lerping by deltaTime/15 each frame only approaches the target, so the 0.1 per-channel
         // tolerance is what moves the cycle on.
-        c = Color.Lerp(c, colors[tc], Time.deltaTime / changeColorInSeconds);
+        c = Color.Lerp(c, colors[targetColorIndex], Time.deltaTime / changeColorInSeconds);
 
         float acceptableDelta = 0.1F;
 
-        if (Mathf.Abs(c.r - colors[tc].r) < acceptableDelta && Mathf.Abs(c.g - colors[tc].g) < acceptableDelta && Mathf.Abs(c.b - colors[tc].b) < acceptableDelta)
+        if (Mathf.Abs(c.r - colors[targetColorIndex].r) < acceptableDelta && Mathf.Abs(c.g - colors[targetColorIndex].g) < acceptableDelta && Mathf.Abs(c.b - colors[targetColorIndex].b) < acceptableDelta)
         {
-            SetRandomColor();
+            SetNextColor();
         }
 
         GetComponent<SpriteRenderer>().color = c;

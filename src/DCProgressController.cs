@@ -23,12 +23,12 @@ public class DCProgressController : MonoBehaviour {
 		char[] word = cc.GetWord().ToCharArray();
 		bool isCompleted = cc.IsDailyChallengeCompletedForToday();
 		for (int i = 0; i < word.Length; i++) {
-			GameObject obj = cache.GetObject("PROG_CHAR");
-			obj.transform.position = transform.position + new Vector3((i - (word.Length - 1) / 2f) * spacing, 0f, 0f);
-			CollectibleCharactersController ccc = obj.GetComponent<CollectibleCharactersController>();
+			GameObject charObject = cache.GetObject("PROG_CHAR");
+			charObject.transform.position = transform.position + new Vector3((i - (word.Length - 1) / 2f) * spacing, 0f, 0f);
+			CollectibleCharactersController ccc = charObject.GetComponent<CollectibleCharactersController>();
 			ccc.SetText(word[i].ToString());
 			ccc.SetYesOrNo(isCompleted || i < cc.nextChar);
-			chars.Add(obj);
+			chars.Add(charObject);
 		}
 		Invoke("HideProgress", showTime);
 	}

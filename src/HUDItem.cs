@@ -83,8 +83,8 @@ public class HUDItem : MonoBehaviour
 
         // The font is scaled so that 20 digits span the screen width. For example, if the text
         // measures 800 px at size 100 on a 1600 px screen, the size becomes 200.
-        float newFontSize = Screen.width / itemStyle.CalcSize (new GUIContent ("01234567890123456789")).x;
-        itemStyle.fontSize = Mathf.RoundToInt (itemStyle.fontSize * newFontSize);
+        float scaleFactor = Screen.width / itemStyle.CalcSize (new GUIContent ("01234567890123456789")).x;
+        itemStyle.fontSize = Mathf.RoundToInt (itemStyle.fontSize * scaleFactor);
         fheight = itemStyle.CalcSize (new GUIContent ("01234567890123456789")).y;
     }
 

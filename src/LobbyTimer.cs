@@ -11,14 +11,13 @@ public class LobbyTimer : MonoBehaviour
         // timeout is treated as seconds; ×100 gives hundredths. For example, 75.5 gives 7550,
         // which shows as 01:15:50.
         int time = Mathf.RoundToInt (MultiplayerStateManager.msm.timeout * 100);
-        int sec = time % 100;
+        int hsec = time % 100;
         time = time / 100;
-        int min = time % 60;
+        int sec = time % 60;
         time = time / 60;
-        int hour = time;
-        // hour, min and sec are passed in as min, sec and hsec, so the output reads
-        // minutes:seconds:hundredths.
-        timer.text = FormatTime (hour, min, sec);
+        int min = time;
+        // The output reads minutes:seconds:hundredths.
+        timer.text = FormatTime (min, sec, hsec);
     }
 
     private string FormatTime (int min, int sec, int hsec)

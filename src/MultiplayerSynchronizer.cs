@@ -101,16 +101,16 @@ public class MultiplayerSynchronizer : Photon.MonoBehaviour {
 				break;
 			case MultiplayerSyncEvent.PlayerFinished:
 				string name = (string)stream.ReceiveNext();
-				float pos = (float)stream.ReceiveNext();
+				float time = (float)stream.ReceiveNext();
 				float fd = (float)stream.ReceiveNext();
-				MultiplayerManager.mm.PlayerFinished(name, pos, fd);
+				MultiplayerManager.mm.PlayerFinished(name, time, fd);
 				break;		
 			case MultiplayerSyncEvent.PlayerFinishedAtPosition:
 				name = (string)stream.ReceiveNext();
 				int position = (int)stream.ReceiveNext();
-				pos = (float)stream.ReceiveNext();
+				time = (float)stream.ReceiveNext();
 				fd = (float)stream.ReceiveNext();
-				PlayerPosition pp = new PlayerPosition(name, position, pos);
+				PlayerPosition pp = new PlayerPosition(name, position, time);
 				MultiplayerManager.mm.PlayerFinishedAt(pp, fd);
 				break;			case MultiplayerSyncEvent.Overdue:
 				MultiplayerManager.mm.Overdue();

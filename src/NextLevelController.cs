@@ -159,9 +159,9 @@ public class NextLevelController : MonoBehaviour {
             return 0;
         }
 
-        float level = Mathf.Pow(GameStats.gs.GetPlayerLevel() + 1, magic);
+        float fullLevelGems = Mathf.Pow(GameStats.gs.GetPlayerLevel() + 1, magic);
         // Uses the saved progress, which StartCounting has already updated for this run.
-        return Mathf.CeilToInt(level * (1 - GameStats.gs.CurrentProgress));
+        return Mathf.CeilToInt(fullLevelGems * (1 - GameStats.gs.CurrentProgress));
     }
 
     public void UnlockNextLevel()

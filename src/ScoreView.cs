@@ -50,10 +50,10 @@ public class ScoreView : MonoBehaviour {
 		
 		
 		// For example, a 1200 px screen gives 20 px.
-		float yearRoundScaleFactor = Screen.width / 60f;
-		gemsItemPane.YOffs = yearRoundScaleFactor;
+		float scaleFactor = Screen.width / 60f;
+		gemsItemPane.YOffs = scaleFactor;
 		
-		coinsItemPane.YOffs = CalcFontHeight() + 2.5f*yearRoundScaleFactor;
+		coinsItemPane.YOffs = CalcFontHeight() + 2.5f*scaleFactor;
 		scoreItemPane.YOffs = gemsItemPane.YOffs;
 		
 		timeItemPane.YOffs = coinsItemPane.YOffs;
@@ -67,9 +67,9 @@ public class ScoreView : MonoBehaviour {
 		
         // Factor that makes a 20-digit string at size 100 span the screen width. For example, 2000
         // px wide on a 1000 px screen gives 0.5, so size 50.
-        float yearRoundScaleFactor =  Screen.width / testStyle.CalcSize(new GUIContent("01234567890123456789")).x;
+        float scaleFactor =  Screen.width / testStyle.CalcSize(new GUIContent("01234567890123456789")).x;
 		
-		testStyle.fontSize = Mathf.RoundToInt(testStyle.fontSize * yearRoundScaleFactor);
+		testStyle.fontSize = Mathf.RoundToInt(testStyle.fontSize * scaleFactor);
 		
 		return testStyle.CalcSize(new GUIContent("01234567890123456789")).y;
 	}

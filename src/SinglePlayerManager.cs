@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class SinglePlayerManager : Photon.PunBehaviour {
 
-	private Controller gclv;
+	private Controller gameController;
 
 	[SerializeField]
 	private RunFinishedDialogController finishDialog;
@@ -155,7 +155,7 @@ public class SinglePlayerManager : Photon.PunBehaviour {
 		// Fires after CreateRoom in offline mode. It instantiates the player at the origin and
 		// then starts the countdown.
 		GameTime.NewGame (Controller.c.gameTiles.game);
-		GameObject player = (GameObject) PhotonNetwork.Instantiate ("Player", 
+		GameObject player = PhotonNetwork.Instantiate ("Player", 
 			Vector3.zero, Quaternion.identity, 0);
 		playerController = player.GetComponent<PlayerController> ();
 		playerController.NewGame ();

@@ -490,7 +490,7 @@ public class Texts {
         get { return texts["shield_boost_name"]; }
     }
 
-    public static string BoostDeskShield {
+    public static string BoostDescShield {
         get { return texts["shield_boost_desc"]; }
     }
 
