@@ -74,7 +74,7 @@ public class ChatEvent {
     // peers.
     ChatEvent e = CreateEvent((ChatEvent.Type)Enum.Parse(typeof(ChatEvent.Type), n[TYPE]));
     e.ttl = n[TTL].AsFloat;
-    e.SetJsonData(n["D"]);
+    e.SetJsonData(n[DATA]);
     return e;
   }
 

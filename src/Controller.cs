@@ -130,12 +130,12 @@ public class Controller : MonoBehaviour
 		for (int i = 0; i < chars.Length; i++)
 		{
 			GameObject obj = cache.GetObject("CHAR");
-			obj.transform.position = (Vector2) new Vector2(10 + i, 10f);
+			obj.transform.position = new Vector2(10 + i, 10f);
 			obj.GetComponent<CollectibleCharactersController>().SetText(chars[i].ToString());
 			initObjects.Push(obj);
 
 			obj = cache.GetObject("PROG_CHAR");
-			obj.transform.position = (Vector2) new Vector2(10 + i, 0f);
+			obj.transform.position = new Vector2(10 + i, 0f);
 			obj.GetComponent<CollectibleCharactersController>().SetText(chars[i].ToString());
 			initObjects.Push(obj);
 		}
@@ -537,7 +537,7 @@ public class Controller : MonoBehaviour
 		int scoreFactor = collectibleUIController.scoreX2.ItemActive() ? 2 : 1;
 		// This is the level minus 3. Level 4 gives 1, level 6 gives 3, level 3 gives 0, and lower
 		// levels give negative values.
-		return scoreFactor * (gameStats.Level - 4 + 1);
+		return scoreFactor * (gameStats.Level - NewTileController.FIRST + 1);
 	}
 
 	#region COLLECTIBLES

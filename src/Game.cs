@@ -54,12 +54,12 @@ public class Game {
 
     private int CalcTilesCount(int level) {
         // For example, level 4 gives 30 tiles and level 10 gives 36.
-        return 30 + level - 4;
+        return 30 + level - NewTileController.FIRST;
     }
 
     public int GetPlayerGameLevel() {
         // Level 4 is shown as player level 1.
-        return Level - 4 + 1;
+        return Level - NewTileController.FIRST + 1;
     }
 
     private void GenerateRandomTiles() {

@@ -33,7 +33,7 @@ public class GameStats {
 		IsMusicOn =	1 == SecurePlayerPrefs.GetInt (MUSIC_ON);
 		IsSoundOn =	1 == SecurePlayerPrefs.GetInt (AUDIO_ON);
 		if (Level == 0) {
-			Level = 4;
+			Level = NewTileController.FIRST;
 			IsMusicOn = true;
 			IsSoundOn = true;
 		}
@@ -72,11 +72,11 @@ public class GameStats {
 	 */
 	public int GetPlayerLevel () {
 		// Example: internal level 4 gives 1 and level 29 gives 26.
-		return Level - 4 + 1;
+		return Level - NewTileController.FIRST + 1;
 	}
 
 	public void ResetAll() {
-		Level = 4;
+		Level = NewTileController.FIRST;
 		CurrentProgress = 0;
 		Highscore = 0;
 		IsSoundOn = true;

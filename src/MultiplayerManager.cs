@@ -322,7 +322,7 @@ public class MultiplayerManager : Photon.PunBehaviour {
 		print ("room joined");
 		print ("is master client: " + PhotonNetwork.player.isMasterClient);
 		Controller.c.FinishLineReachedCallback = FinishLineReached;
-		var game = new Game(PhotonNetwork.room.customProperties["GAME"].ToString());
+		var game = new Game(PhotonNetwork.room.customProperties[Multiplayer.GAME].ToString());
 		finishLineDistance = -1;
 		Controller.c.StartNewGame(game, false);
         GameTime.NewGame(game);

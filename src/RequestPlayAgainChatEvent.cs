@@ -30,7 +30,6 @@ public class RequestPlayAgainChatEvent: ChatEvent {
   }
 
   public override void SetJsonData(JSONNode data) {
-    // Reads the literal "R", which must match ROOM.
-    room = data["R"].Value;
+    room = data[ROOM].Value;
   }
 }
