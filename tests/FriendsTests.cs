@@ -180,7 +180,8 @@ public class FriendsTests {
 		Assert.Contains("playerNameText: Bob Baker", s[0]);
 		Assert.Matches(@"room 1002_\d+ \(2\): 1002 \(master\), 1001 \(me\)", Both(a, Commands(Accept, "wait 2"), b, Commands("wait 2"))[0]);
 		RaceToTheEnd(b, a);
-		b.Quit();
+		// Bob quits as Ann asks him, so she asks before she learns that she is the master now.
+		b.Send("quit");
 		Assert.Contains("dialogs: replayWithFriendsConnecting", a.Screen(Again, "wait 9"));
 		Assert.Contains(Home, a.Screen("wait 1.5"));
 	}
