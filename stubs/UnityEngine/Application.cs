@@ -9,15 +9,13 @@ namespace UnityEngine
     {
         public static float timeScale = 1f;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static int frameCount { get; private set; }
 
         internal static void Advance()
         {
             frameCount++;
-            unscaledDeltaTime = 1f / 60f;
-            deltaTime = unscaledDeltaTime * timeScale;
+            deltaTime = timeScale / 60f;
             time += deltaTime;
         }
     }
